@@ -300,7 +300,7 @@ public class AltarGame : MonoBehaviour
         var miniGame = GetComponent<SelfCareMiniGame>();
 
         // Finish
-        miniGame.FinishMiniGame(cancelled: false, giveRewards: false, durationMultiplier: 1f);
+        miniGame.FinishMiniGame(shouldRestart: false, firstRound: false, factor: 1f);
     }
 
     //  Immediately saves state

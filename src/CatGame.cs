@@ -216,7 +216,7 @@ public class CatGame : MonoBehaviour
         AudioManager.Instance.FadeInteractionSoundsA(0.5f);
 
         var selfCare = GetComponent<SelfCareMiniGame>();
-        selfCare.FinishMiniGame(false);
+        selfCare.FinishMiniGame(false, false);
     }
 
     public void OnCustomizationButton(int index)
@@ -879,7 +879,7 @@ public class CatGame : MonoBehaviour
     {
         if (currentPartingFur != null)
         {
-            currentPartingFur.Release();
+            currentPartingFur.Release(false);
         }
 
         isPartingFur = false;

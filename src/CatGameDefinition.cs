@@ -8,6 +8,16 @@ using UnityEngine;
 [System.Serializable]
 public class CatGameDefinition
 {
+    /// <summary>
+    /// The interaction menu's customization buttons, by index.
+    /// </summary>
+    public enum CustomizeSections
+    {
+        Trinket,
+        Collar,
+        Eyes
+    }
+
     [System.Serializable]
     public class EyeCustomizationDefinition
     {

@@ -755,7 +755,7 @@ public class GameFlowManager : MonoBehaviour {
 		SelfCareObjectController controller = storyObject.GetComponent(typeof(SelfCareObjectController)) as SelfCareObjectController;
 		string definitionID = controller.definitionID;
 		SelfCareObjectState objectState = GameState.Instance.FindSelfCareObjectState(((string)definitionID).GetHashCode());
-		objectState.FinishSelfCare(storyObject);
+		objectState.FinishSelfCare(storyObject, false);
 
 		storyObject = null;
 	}

@@ -180,7 +180,7 @@ public class GameStateManager : MonoBehaviour
 
 		// The welcome message only shows when the player is on the base screen in the base room,
 		// so it never interrupts another screen.
-		if (GameFlowManager.ScreenState.Base == GameFlowManager.Instance.state && GameFlowManager.Instance.roomState == GameFlowManager.RoomState.Base)
+		if (GameFlowManager.GameFlowState.Room == GameFlowManager.Instance.state && GameFlowManager.Instance.roomState == GameFlowManager.RoomState.Base)
 		{
 			SelfCareManager.Instance.DoWelcomeMessage(newDay);
 		}

@@ -16,7 +16,7 @@ public class JournalGame : MonoBehaviour
 
 	public GameObject closeButton;
 	public UI.Dropdown questions;
-	public Input answer;
+	public UI.InputField answer;
 
 	float successTimer;
 	State state;

@@ -44,7 +44,7 @@ public class PaintingTileController : MonoBehaviour, IBeginDragHandler, IDragHan
     {
         // The tile can move only if one of the slots listed in sisterSlots next to currentSlot has
         // no tile.
-        for (int i = 0; i < currentSlot.sisterSlots.Length; ++i)
+        for (int i = 0; i < currentSlot.sisterSlots.Count; ++i)
         {
             if (!currentSlot.sisterSlots[i].GetComponent<PaintingSlotController>().HasCurrentTile())
             {
@@ -62,7 +62,7 @@ public class PaintingTileController : MonoBehaviour, IBeginDragHandler, IDragHan
     public void SimulateDrag()
     {
         PaintingSlotController sisterSlot = null;
-        for (int i = 0; i < currentSlot.sisterSlots.Length; ++i)
+        for (int i = 0; i < currentSlot.sisterSlots.Count; ++i)
         {
             if (!currentSlot.sisterSlots[i].GetComponent<PaintingSlotController>().HasCurrentTile())
             {
@@ -132,7 +132,7 @@ public class PaintingTileController : MonoBehaviour, IBeginDragHandler, IDragHan
         // its correct slot.
         DebugUI.Instance.Assert(state == State.Idle || state == State.Success, "PaintingTileController.OnBeginDrag state is " + state + ". Should be Idle or Success.");
 
-        for (int i = 0; i < currentSlot.sisterSlots.Length; ++i)
+        for (int i = 0; i < currentSlot.sisterSlots.Count; ++i)
         {
             if (!currentSlot.sisterSlots[i].GetComponent<PaintingSlotController>().HasCurrentTile())
             {

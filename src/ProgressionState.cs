@@ -498,9 +498,9 @@ public class ProgressionState
 
         var currentMood = GameState.Instance.state.CalculateCurrentMoodLevel();
 
-        // Mess shows on a new day unless the mood level is Happy; it is hidden again only when the
+        // Mess shows on a new day unless the mood level is VeryGoodMood; it is hidden again only when the
         // altar thing is found.
-        if (currentMood != SelfCareState.MoodLevel.Happy)
+        if (currentMood != SelfCareState.MoodLevel.VeryGoodMood)
         {
             foreach (var progressionDef in progressDef.objectMessProgression)
             {

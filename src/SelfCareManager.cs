@@ -155,7 +155,7 @@ public class SelfCareManager : MonoBehaviour
         var tutorialText = new TutorialText();
         tutorialText.showTopLevel = true;
         tutorialText.tutorialText = text;
-        tutorialText.displayType = quick ? TutorialText.TextDisplayType.Quick : TutorialText.TextDisplayType.Normal;
+        tutorialText.displayType = quick ? TutorialText.TextDisplayType.Fade : TutorialText.TextDisplayType.Type;
         tutorial.tutorialTexts.Add(tutorialText);
         gameFlowManager.TryQueueTutorial(tutorial);
     }

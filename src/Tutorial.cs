@@ -42,7 +42,7 @@ public class TutorialUtil
         {
             // The smudge condition fails without a mini-game and otherwise follows that game's
             // _tutorialNeeded flag.
-            case TutorialCondition.SmudgeCondition:
+            case TutorialCondition.OnlyIfMiniGameTutorialNeeded:
                 if (scmg == null)
                 {
                     checkResult = false;

@@ -1,0 +1,24 @@
+using System;
+
+/// <summary>
+/// Per-frame multipliers on top of FlockingParameters. The owner calls Clear() at the start of a
+/// frame and then scales what it needs, e.g. gravityForce *= 10 while the screen is touched.
+/// </summary>
+[Serializable]
+public class FlockingModifiers
+{
+    const float BaseGravityForce = 1.0f;
+
+    /// <summary>
+    /// Multiplies FlockingParameters.gravity; 1 leaves gravity as configured.
+    /// </summary>
+    public float gravityForce = BaseGravityForce;
+
+    /// <summary>
+    /// Resets every modifier to its neutral value.
+    /// </summary>
+    public void Clear()
+    {
+        gravityForce = BaseGravityForce;
+    }
+}
