@@ -23,6 +23,7 @@ public class AltarState
         public SerializableIntStringDictionary personalNotes = new SerializableIntStringDictionary();
     }
 
+    [SerializeField]
     int nextThingID;
 
     public List<AltarThing> altarThings = new List<AltarThing>();

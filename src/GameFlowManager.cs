@@ -819,20 +819,23 @@ public class GameFlowManager : MonoBehaviour {
 			StartFoundThing(selfCareObject, specificThingId, suppressPopup, flip);
 	}
 
-	public void StartFoundRandomThing(GameObject selfCareObject) {
-		StartFoundThing(selfCareObject);
+	/// <summary>
+	/// Returns false when no thing could be found.
+	/// </summary>
+	public bool StartFoundRandomThing(GameObject selfCareObject) {
+		return StartFoundThing(selfCareObject);
 	}
 
-	void StartFoundThing(GameObject selfCareObject, String specificThingId = "", bool suppressPopup = false, bool flip = false) {
+	bool StartFoundThing(GameObject selfCareObject, String specificThingId = "", bool suppressPopup = false, bool flip = false) {
 		if(DebugUI.Instance.Assert(state == GameFlowState.Room || state == GameFlowState.Interaction, "GameFlowManager.StartFound: In state " + state + ". Should be in Room or Interaction.") == false) {
-			return;
+			return false;
 		}
 
 		AltarState altarState = GameState.Instance.state.altarState;
 		// A null result means nothing could be created; the popup and the state stay unchanged.
 		AltarState.AltarThing thing = altarState.InstantiateThing(selfCareObject, specificThingId);
 		if(thing == null) {
-			return;
+			return false;
 		}
 
 		// Flipping toggles the current value rather than setting it, so a second flip cancels the
@@ -841,10 +844,10 @@ public class GameFlowManager : MonoBehaviour {
 			thing.isFlipped = !thing.isFlipped;
 		}
 
-		// With suppressPopup, the thing is still added to the altar, but no popup appears and the
-		// state does not change.
-		if(suppressPopup) {
-			return;
+		// With suppressPopup, or while a room tutorial shows, the thing is still added to the altar,
+		// but no popup appears and the state does not change.
+		if(suppressPopup || (state == GameFlowState.Room && roomState == RoomState.Tutorial)) {
+			return true;
 		}
 
 		AltarThingDefinition thingDefinition = AltarGameDefinitionUtil.FindThingDefinition(((string)thing.definitionID).GetHashCode());
@@ -863,6 +866,7 @@ public class GameFlowManager : MonoBehaviour {
 				interactionState = InteractionState.FoundThing;
 				break;
 		}
+		return true;
 	}
 
 	public void TryCloseFoundThing() {
@@ -930,6 +934,12 @@ public class GameFlowManager : MonoBehaviour {
 		// Precondition: state is Room, Interaction or Menu. Opened from the menu, the main menu
 		// fades. PostStartVoice then moves the state to Room Voice.
 		if(DebugUI.Instance.Assert(state == GameFlowState.Room || state == GameFlowState.Interaction || state == GameFlowState.Menu, "GameFlowManager.StartVoice: In state " + state + ". Should be in Room or Interaction or Menu.") == false) {
+			return;
+		}
+
+		// A room tutorial keeps the screen; the line waits in the voice queue until it closes.
+		if(state == GameFlowState.Room && roomState == RoomState.Tutorial) {
+			voiceQueue.Add(text);
 			return;
 		}
 

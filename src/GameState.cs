@@ -134,7 +134,8 @@ public class GameState : SelfCareVersionedData
         // Any deserialize result other than Success forces a hard reset.
         bool hardReset = deserializeResult != GameStateDeserializeResult.Success;
 
-        if (!gameState.IsDataValid())
+        // A first launch has no state at all yet.
+        if (gameState == null || !gameState.IsDataValid())
         {
             hardReset = true;
         }

@@ -207,8 +207,7 @@ public class ProgressionState
 
 			if (progressionObject.needsFeedback)
 			{
-				// Every category queues the altar state, not its own state, as feedback.
-				GameFlowManager.Instance.QueueProgressionFeedback(altarState);
+				GameFlowManager.Instance.QueueProgressionFeedback(calendarState);
 			}
 		}
 
@@ -228,7 +227,7 @@ public class ProgressionState
 
 				if (progressionObject.needsFeedback)
 				{
-					GameFlowManager.Instance.QueueProgressionFeedback(altarState);
+					GameFlowManager.Instance.QueueProgressionFeedback(progressionState);
 				}
             }
         }
@@ -250,7 +249,7 @@ public class ProgressionState
 
 				if (progressionObject.needsFeedback)
 				{
-					GameFlowManager.Instance.QueueProgressionFeedback(altarState);
+					GameFlowManager.Instance.QueueProgressionFeedback(progressionState);
 				}
             }
         }
@@ -277,8 +276,9 @@ public class ProgressionState
             return;
         }
 
-        // The altar object unlocks only once; if already active nothing is recorded or queued.
-        if (alarProgressionDef.altarObject.activeInHierarchy)
+        // The altar object unlocks only once; if already active nothing is recorded or queued. Its own
+        // flag is read, since the room is hidden while a mini-game runs.
+        if (alarProgressionDef.altarObject.activeSelf)
         {
             return;
         }
@@ -355,7 +355,7 @@ public class ProgressionState
                 ProgressionDefinition.ObjectCollectionProgression.Item item = items[index];
                 items.RemoveAt(index);
 
-                if (item.selfCareObject.activeInHierarchy)
+                if (item.selfCareObject.activeSelf)
                 {
                     continue;
                 }

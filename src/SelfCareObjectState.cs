@@ -583,8 +583,7 @@ public class SelfCareObjectState : SelfCareVersionedData
             return false;
         }
         
-        GameFlowManager.Instance.StartFoundRandomThing( selfCareObject );
-        return true;
+        return GameFlowManager.Instance.StartFoundRandomThing( selfCareObject );
     }
     
     private bool TryStartVoice_FirstRound( SelfCareObjectEffectDefinition currentEffect, SelfCareState.MoodLevel currentMoodLevel , bool firstRound)

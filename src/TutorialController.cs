@@ -154,7 +154,6 @@ public class TutorialController : MonoBehaviour
 			{
 				endFader.ClearText();
 				SetTutorialText(newTutorialTexts);
-				StartText();
 			}
 			else
 			{

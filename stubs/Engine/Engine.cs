@@ -45,6 +45,16 @@ namespace UnityEngine
                 foreach (GameObject go in Walk(child)) yield return go;
         }
 
+        /// <summary>
+        /// A scene load: every root is active before the first Awake runs (so FindObjectOfType finds objects
+        /// that have not woken yet), then each root wakes in order. The roots were built inactive.
+        /// </summary>
+        public static void ActivateScene(IList<GameObject> sceneRoots)
+        {
+            foreach (GameObject go in sceneRoots) go.activeSelfField = true;
+            foreach (GameObject go in sceneRoots) if (go.activeInHierarchy) Activate(go);
+        }
+
         /// <summary>Awake and OnEnable for each component of the newly active hierarchy, object by object.</summary>
         internal static void Activate(GameObject go)
         {

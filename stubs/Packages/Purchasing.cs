@@ -1,7 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing, the IStoreListener API). The store answers unpaid: a purchase
 // ends in OnPurchaseFailed, never in ProcessPurchase, and a restore restores nothing and reports done. Only a
 // test's own call (StoreStandIn.AnswerPaid) makes it answer paid. Titles, descriptions and prices come from
-// store-catalogue.json, as a real store holds them; a product missing from it is not available to purchase.
+// the files of store-catalogue/, as a real store holds them; a product missing from it is not available to purchase.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -123,10 +123,12 @@ namespace UnityEngine.Purchasing
         internal StoreStandIn(IStoreListener listener, List<ProductDefinition> definitions)
         {
             this.listener = listener;
-            string path = Path.Combine(AppContext.BaseDirectory, "store-catalogue.json");
-            Dictionary<string, CatalogueEntry> catalogue = File.Exists(path)
-                ? JsonConvert.DeserializeObject<Dictionary<string, CatalogueEntry>>(File.ReadAllText(path))
-                : new Dictionary<string, CatalogueEntry>();
+            Dictionary<string, CatalogueEntry> catalogue = new Dictionary<string, CatalogueEntry>();
+            string folder = Path.Combine(AppContext.BaseDirectory, "store-catalogue");
+            if (Directory.Exists(folder))
+                foreach (string file in Directory.GetFiles(folder, "*.json"))
+                    foreach (KeyValuePair<string, CatalogueEntry> entry in JsonConvert.DeserializeObject<Dictionary<string, CatalogueEntry>>(File.ReadAllText(file)))
+                        catalogue[entry.Key] = entry.Value;
             foreach (ProductDefinition d in definitions)
             {
                 CatalogueEntry entry;

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static Kit;
+
+public static partial class Scene
+{
+    static GameObject TarotPrefab()
+    {
+        return null;
+    }
+}

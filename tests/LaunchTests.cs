@@ -1,0 +1,45 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class LaunchTests
+{
+    [Fact]
+    public void FirstLaunchShowsPrivacyThenTheFirstTutorialThenTheRoom()
+    {
+        using (Play play = new Play())
+        {
+            play.Do("wait 0.5");
+            Assert.Contains("Accept Button", play.Screen());
+            Assert.Contains("is covered by", play.Do("click \"Journal Button\""));
+            play.Do("click \"Accept Button\"");
+            string screen = play.WaitFor("This is your room.");
+            Assert.DoesNotContain("Accept Button", screen);
+            play.ToRoom();
+            screen = play.Screen();
+            Assert.Contains("Journal Button", screen);
+            Assert.Contains("Mood Bar", screen);
+            Assert.Contains("Menu Button", screen);
+        }
+    }
+
+    [Fact]
+    public void MoodBarSpeaksALineForTheCurrentMood()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Do("click \"Mood Bar\"", "wait 1");
+            string line = Line(play.Screen(), "Voice Background");
+            Assert.Contains(line, DefinitionManager.Instance.selfCareDefinition.affirmationText.GetText(GameState.Instance.state.CalculateCurrentMoodLevel()));
+        }
+    }
+
+    /// <summary>The first quoted text after the named item.</summary>
+    static string Line(string screen, string after)
+    {
+        string rest = screen.Substring(screen.IndexOf(after));
+        int start = rest.IndexOf('"') + 1;
+        return rest.Substring(start, rest.IndexOf('"', start) - start);
+    }
+}
