@@ -239,6 +239,7 @@ public static partial class Scene
         voiceText.color = TextColor;
         TextTyper typer = voiceText.gameObject.AddComponent<TextTyper>();
         typer.text = voiceText;
+        typer.letterTime = 0.03f;
         TextFader fader = voiceText.gameObject.AddComponent<TextFader>();
         fader.text = voiceText;
         TextFader endFader = Fader("Tutorial End Text", voiceBox.transform, -120);
