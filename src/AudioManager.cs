@@ -196,6 +196,7 @@ public class AudioManager : MonoBehaviour
     
     public void PlayTutorialClick()
     {
+        this.tutorialClick.Play();
     }
 
     // Interaction

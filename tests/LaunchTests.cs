@@ -15,6 +15,8 @@ public class LaunchTests
             play.Do("click \"Accept Button\"");
             string screen = play.WaitFor("This is your room.");
             Assert.DoesNotContain("Accept Button", screen);
+            play.Do("wait 1", "click \"Tutorial Background\"");
+            Assert.True(GameObject.Find("tutorialClick").GetComponent<AudioSource>().isPlaying);
             play.ToRoom();
             screen = play.Screen();
             Assert.Contains("Journal Button", screen);
