@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PaintingTests
+{
+    static PaintingSlotController[] Slots() { return Object.FindObjectsOfType<PaintingSlotController>(); }
+
+    /// <summary>A tile is in a slot that is not its own.</summary>
+    static bool Shuffled() { return Slots().Any(s => s.currentTile != null && !s.IsTargetFilled()); }
+
+    [Fact]
+    public void TilesSlidIntoTheirSlotsFinishTheRoundAndANewBoardStarts()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Session.Quit();
+            // A prepared save: three uses of the Journal have unlocked the painting.
+            string file = Path.Combine(play.Data, GameStateManager.JSON_DATA_FILE);
+            GameState save = new GameState();
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(file), save);
+            save.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false });
+            File.WriteAllText(file, JsonUtility.ToJson(save, false));
+            play.Start();
+            play.ToRoom();
+            play.Do("click \"Painting Button\"", "wait 1");
+            while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
+
+            Assert.True(Shuffled());
+            for (int i = 0; i < 12 && Shuffled(); i++)
+            {
+                PaintingSlotController hole = Slots().First(s => s.currentTile == null);
+                GameObject tile = hole.sisterSlots.Select(s => s.GetComponent<PaintingSlotController>().currentTile)
+                    .OrderBy(t => t.GetComponent<PaintingTileController>().targetSlot == hole ? 0 : 1).First();
+                Assert.Equal("", play.Do("drag \"" + tile.name + "\" \"" + hole.name + "\"", "wait 0.2"));
+            }
+            Assert.False(Shuffled());
+            play.WaitFor("Voice Background");
+            play.Do("wait 0.5", "click \"Voice Background\"", "wait 1");
+            Assert.Equal(1, GameState.Instance.FindSelfCareObjectState("Painting".GetHashCode()).totalUses);
+            Assert.True(Shuffled());
+
+            play.Do("click \"Menu Button\"", "wait 1", "click \"Customization 0\"", "wait 1");
+            Assert.Contains("Night Sky | 0.99", play.Screen());
+            play.Do("click \"Interaction Customization Options Group/Close Button\"", "wait 1");
+            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1.5");
+            Assert.Contains("Painting Button", play.Screen());
+            Assert.DoesNotContain("Customization 0", play.Screen());
+        }
+    }
+}
