@@ -16,14 +16,14 @@ public class MoodTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            SaveTests.Edit(play, state =>
+            play.Edit(state =>
             {
                 SetMood(state, 60f);
                 state.state.lastTimePlayedUtc = SelfCareUtil.UtcTimeNow() - 30 * 60;
             });
             Assert.Equal(35f, GameState.Instance.state.GetMood(), 1);
 
-            SaveTests.Edit(play, state =>
+            play.Edit(state =>
             {
                 SetMood(state, 60f);
                 state.state.lastTimePlayedUtc = SelfCareUtil.UtcTimeNow() - 61 * 60;
@@ -38,10 +38,10 @@ public class MoodTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            SaveTests.Edit(play, state => state.progressionState.lastCalendarTimeUtc = SelfCareUtil.UtcTimeNow());
+            play.Edit(state => state.progressionState.lastCalendarTimeUtc = SelfCareUtil.UtcTimeNow());
             Assert.False(GameState.Instance.progressionState.calendarState.day1);
 
-            SaveTests.Edit(play, state => state.progressionState.lastCalendarTimeUtc = SelfCareUtil.UtcTimeNow() - 24 * 3600);
+            play.Edit(state => state.progressionState.lastCalendarTimeUtc = SelfCareUtil.UtcTimeNow() - 24 * 3600);
             Assert.True(GameState.Instance.progressionState.calendarState.day1);
             Assert.Contains("Moon Button", play.Screen());
         }
@@ -53,7 +53,7 @@ public class MoodTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            SaveTests.Edit(play, state => SetMood(state, 95f));
+            play.Edit(state => SetMood(state, 95f));
             play.Do("wait 4", "click \"Tutorial Background\"", "wait 1", "click \"Mood Bar\"", "wait 1");
             SelfCareDefinition selfCare = DefinitionManager.Instance.selfCareDefinition;
             IEnumerable<string> lines = selfCare.affirmationText.veryGoodMoodText.SelectMany(line => selfCare.variables[0].possibleValues.Select(v => line.Replace("[friend]", v)));

@@ -16,14 +16,8 @@ public class PaintingTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Session.Quit();
             // A prepared save: three uses of the Journal have unlocked the painting.
-            string file = Path.Combine(play.Data, GameStateManager.JSON_DATA_FILE);
-            GameState save = new GameState();
-            JsonUtility.FromJsonOverwrite(File.ReadAllText(file), save);
-            save.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false });
-            File.WriteAllText(file, JsonUtility.ToJson(save, false));
-            play.Start();
+            play.Edit(save => save.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false }));
             play.ToRoom();
             play.Do("click \"Painting Button\"", "wait 1");
             while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");

@@ -34,6 +34,18 @@ public sealed class Play : IDisposable
         Start();
     }
 
+    /// <summary>Closes the app, changes its save as a test's own setup, and starts it again.</summary>
+    public void Edit(Action<GameState> change)
+    {
+        Do("quit");
+        string save = Path.Combine(Data, GameStateManager.JSON_DATA_FILE);
+        GameState state = new GameState();
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(save), state);
+        change(state);
+        File.WriteAllText(save, JsonUtility.ToJson(state));
+        Start();
+    }
+
     /// <summary>Runs the commands; returns what they printed.</summary>
     public string Do(params string[] commands)
     {

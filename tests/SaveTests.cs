@@ -78,7 +78,7 @@ public class SaveTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            Edit(play, state => state.objectStates.Find(o => o.definitionID == "Books").uses.Add(new SelfCareObjectState.RecentUse { timeUsedUtc = SelfCareUtil.UtcTimeNow() }));
+            play.Edit(state => state.objectStates.Find(o => o.definitionID == "Books").uses.Add(new SelfCareObjectState.RecentUse { timeUsedUtc = SelfCareUtil.UtcTimeNow() }));
             play.Do("wait 4", "click \"Tutorial Background\"", "wait 1", "click \"Books Button\"");
             play.WaitFor("You pick up an old book");
             play.Do("wait 1", "click \"Tutorial Background\"");
@@ -89,25 +89,13 @@ public class SaveTests
         }
     }
 
-    /// <summary>Closes the app, changes its save as a test's own setup, and starts it again.</summary>
-    internal static void Edit(Play play, System.Action<GameState> change)
-    {
-        play.Do("quit");
-        string save = Path.Combine(play.Data, GameStateManager.JSON_DATA_FILE);
-        GameState state = new GameState();
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(save), state);
-        change(state);
-        File.WriteAllText(save, JsonUtility.ToJson(state));
-        play.Start();
-    }
-
     [Fact]
     public void UnlockFeedbackSavedBeforeItShowedIsGivenAtTheNextStart()
     {
         using (Play play = new Play())
         {
             play.ToRoom();
-            Edit(play, state =>
+            play.Edit(state =>
             {
                 state.progressionState.calendarState.day1 = true;
                 state.progressionState.calendarState.selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Moon Button" });
