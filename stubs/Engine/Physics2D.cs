@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics, as plain as the game needs: polygon trigger colliders that send
-// OnTriggerEnter2D / OnTriggerStay2D / OnTriggerExit2D each frame while two active colliders overlap, and
-// Collider2D.OverlapPoint. No rigid bodies, forces or contacts.
+// OnTriggerEnter2D / OnTriggerStay2D / OnTriggerExit2D each frame while two active colliders of different bodies
+// overlap (as in Unity, colliders with no Rigidbody2D are static and never touch each other), and
+// Collider2D.OverlapPoint. No forces or contacts.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,6 +10,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger = true;
+
+        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 
         /// <summary>The shape's outline in world space.</summary>
         internal abstract IEnumerable<Vector2[]> WorldPaths();
@@ -39,6 +42,9 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The body that moves its colliders (no forces here).</summary>
+    public class Rigidbody2D : Component { }
+
     public class PolygonCollider2D : Collider2D
     {
         [SerializeField] internal List<Vector2[]> m_Paths = new List<Vector2[]>();
@@ -68,7 +74,7 @@ namespace UnityEngine
             HashSet<KeyValuePair<Collider2D, Collider2D>> now = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
-                    if (colliders[i].gameObject != colliders[j].gameObject && colliders[i].Overlaps(colliders[j]))
+                    if (colliders[i].attachedRigidbody != colliders[j].attachedRigidbody && colliders[i].Overlaps(colliders[j]))
                         now.Add(new KeyValuePair<Collider2D, Collider2D>(colliders[i], colliders[j]));
             foreach (KeyValuePair<Collider2D, Collider2D> pair in touching.ToList())
             {
