@@ -46,6 +46,7 @@ public class CandleGame : MonoBehaviour {
     [SerializeField] private Color glowEnd;
 
     private float timer;
+    private float loopTimer;
     private int loopCount;
 
     private static float SUCCESS_TIME = 0;
@@ -180,6 +181,7 @@ public class CandleGame : MonoBehaviour {
 
     private void UpdateInitialize() {
         loopCount = 0;
+        loopTimer = 0;
 
         StartUnlit();
     }
@@ -247,13 +249,14 @@ public class CandleGame : MonoBehaviour {
 
     private void UpdateActive() {
         timer += Time.deltaTime;
+        loopTimer += Time.deltaTime;
 
         RotateFlame();
 
         // Only apply interactions at the end of loops
         if (loopCount < maxLoops) {
             int tempCount = loopCount;
-            loopCount = (int)(timer / loopTime);
+            loopCount = (int)(loopTimer / loopTime);
             // Caps the count so that no more than maxLoops applications occur in one session.
             if (loopCount > maxLoops)
                 loopCount = maxLoops;
@@ -276,9 +279,8 @@ public class CandleGame : MonoBehaviour {
         }
         else {
             GetComponent<SelfCareMiniGame>()._midInteraction = true;
-            // Resetting the timer also restarts the loop count from 0, but loopCount stays at its
-            // old value until the count passes it again, so effects do not repeat early in the
-            // next cycle.
+            // Resetting the timer restarts the glow; loops count on loopTimer, which runs on, so
+            // the cap holds over the whole session.
             timer = 0;
         }
     }

@@ -31,7 +31,13 @@ public class JournalGame : MonoBehaviour
 		StartSuccess();
 	}
 
-	public void OnCustomizationButton( int index ) {}
+	/// <summary>
+	/// "Prompts": back to the journal, unpaused, to pick a prompt from questions.
+	/// </summary>
+	public void OnCustomizationButton( int index )
+	{
+		GameFlowManager.Instance.PreCloseInteractionMenu( true );
+	}
 
 	/// <summary>
 	/// Initialize runs on Start so the state is Journal from the first frame.
@@ -80,6 +86,7 @@ public class JournalGame : MonoBehaviour
 
 	void StartJournal()
 	{
+		answer.text = string.Empty;
 		state = State.Journal;
 	}
 
@@ -89,6 +96,10 @@ public class JournalGame : MonoBehaviour
 
 	void StartSuccess()
 	{
+		// An answer written is kept as an entry, with the time of closing.
+		if ( answer.text != string.Empty )
+			GameState.Instance.state.journalState.journalEntries.Add( new JournalState.JournalEntry { timeUtc = SelfCareUtil.UtcTimeNow(), message = answer.text } );
+
 		// SUCCESS_TIME is 0, so the finish happens on the first unpaused frame after closing.
 		successTimer	= SUCCESS_TIME;
 		state			= State.Success;
@@ -99,13 +110,11 @@ public class JournalGame : MonoBehaviour
 		successTimer -= Time.deltaTime;
 		if ( successTimer < 0f )
 		{
-			// Moving to Wait first keeps FinishSelfCare from being called again on later frames.
+			// Moving to Wait first keeps FinishMiniGame from being called again on later frames.
 			state = State.Wait;
 
 			SelfCareMiniGame selfCareMini				= gameObject.GetComponent< SelfCareMiniGame >();
-			string definitionID							= selfCareMini.definitionID;
-			SelfCareObjectState selfCareObjectState		= GameState.Instance.FindSelfCareObjectState( definitionID.GetHashCode() );
-			selfCareObjectState.FinishSelfCare( selfCareMini.selfCareObject, selfCareMini._firstRound );
+			selfCareMini.FinishMiniGame( false, selfCareMini._firstRound );
 		}
 	}
 

@@ -1,0 +1,44 @@
+using Xunit;
+
+public class JournalTests
+{
+    static void Open(Play play)
+    {
+        play.Do("click \"Journal Button\"", "wait 1");
+        while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
+    }
+
+    [Fact]
+    public void JournalClosedFromTheMenuKeepsTheAnswerAndGoesBackToTheRoom()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            Open(play);
+            play.Do("set Answer \"The sun came out\"", "click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
+            play.WaitFor("Tap to continue");
+            play.Do("click \"Voice Background\"", "wait 1");
+            Assert.DoesNotContain("Journal Game", play.Screen());
+            Assert.Contains("button Journal Button\n", play.Screen());
+
+            play.Restart();
+            JournalState.JournalEntry entry = Assert.Single(GameState.Instance.state.journalState.journalEntries);
+            Assert.Equal("The sun came out", entry.message);
+            Assert.True(entry.timeUtc > 0);
+        }
+    }
+
+    [Fact]
+    public void PromptsReturnsToTheJournalWhoseCloseButtonThenWorks()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            Open(play);
+            play.Do("click \"Menu Button\"", "wait 1", "click Prompts", "wait 1", "set Questions 2");
+            Assert.Contains("\"What would you like to let go of?\"", play.Screen());
+            play.Do("click \"Close Journal\"", "wait 1");
+            Assert.Contains("Voice Background", play.Screen());
+        }
+    }
+}
