@@ -11,11 +11,13 @@ public class DebugMenu : MonoBehaviour
 
     /// <summary>
     /// Deletes the save file, then reloads the game scene so it starts from fresh state.
-    /// File.Delete does nothing if the file is absent.
+    /// File.Delete does nothing if the file is absent. The state manager is disabled first: its
+    /// last save happens then, not when the old scene is torn down after the delete.
     /// </summary>
     public void ResetSaveGame()
     {
-        File.Delete(Application.persistentDataPath + "/playerInfo.dat");
+        GameStateManager.Instance.enabled = false;
+        File.Delete(Application.persistentDataPath + "/" + GameStateManager.JSON_DATA_FILE);
         Continue();
     }
 }

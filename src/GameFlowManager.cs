@@ -1114,6 +1114,7 @@ public class GameFlowManager : MonoBehaviour {
 		canvas.SetActive(false);
 
 		state = GameFlowState.Room;
+		roomState = RoomState.Base;
 		menuState = MenuState.Undefined;
 	}
 
@@ -1288,6 +1289,7 @@ public class GameFlowManager : MonoBehaviour {
 		roomCustomizationOptionsCanvas.SetActive(false);
 
 		state = GameFlowState.Room;
+		roomState = RoomState.Base;
 		menuState = MenuState.Undefined;
 		roomCustomizationOptionsState = RoomCustomizationOptionsState.Undefined;
 	}

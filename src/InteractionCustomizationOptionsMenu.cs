@@ -161,6 +161,8 @@ public class InteractionCustomizationOptionsMenu : MonoBehaviour
             // default always goes first
             if (x.def.purchaseType == PurchaseType.Default)
                 return -1;
+            if (y.def.purchaseType == PurchaseType.Default)
+                return 1;
 
             return x.def.sortOrder.CompareTo(y.def.sortOrder);
         });
@@ -198,6 +200,9 @@ public class InteractionCustomizationOptionsMenu : MonoBehaviour
         if (type != customizationItemType)
             return;
 
+        // A purchase changes owned flags and titles, so the items and the page are rebuilt first.
+        InitializePurchasableItems();
+        SwitchToPage(currentIndex);
         UpdatePurchasableItemSelection();
     }
 

@@ -59,7 +59,8 @@ public class RoomCustomizationOptionsMenu : MonoBehaviour
     public CustomizationItemType customizationItemType = CustomizationItemType.Undefined;
 
     /// <summary>
-    /// Pairs a definition with its owned flag. This is built once each time the menu is enabled.
+    /// Pairs a definition with its owned flag. This is built each time the menu is enabled and
+    /// each time its type's customization changes.
     /// </summary>
     public class PurchasableItem
     {
@@ -199,6 +200,8 @@ public class RoomCustomizationOptionsMenu : MonoBehaviour
         {
             if (x.def.purchaseType == PurchaseType.Default)
                 return -1;
+            if (y.def.purchaseType == PurchaseType.Default)
+                return 1;
 
             return x.def.sortOrder.CompareTo(y.def.sortOrder);
         });
@@ -236,6 +239,9 @@ public class RoomCustomizationOptionsMenu : MonoBehaviour
         if (type != this.customizationItemType)
             return;
 
+        // A purchase changes owned flags and titles, so the items and the page are rebuilt first.
+        InitializePurchasableItems();
+        SwitchToPage(currentIndex);
         UpdatePurchasableItemSelection();
     }
 
