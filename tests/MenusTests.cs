@@ -68,10 +68,10 @@ public class MenusTests
             play.Do("key escape", "wait 0.5");
             Assert.Contains("Credits Button", play.Screen());
             play.Restart();
-            Assert.Equal("duvet_stripes", Chosen(CustomizationItemType.BedroomDuvet));
-            Assert.Equal("footwear_socks", Chosen(CustomizationItemType.BedroomFootware));
+            CustomizationItemType[] types = { CustomizationItemType.BedroomDuvet, CustomizationItemType.BedroomRug, CustomizationItemType.BedroomWalls, CustomizationItemType.BedroomFootware };
+            Assert.Equal(new[] { "duvet_stripes", "rug_sage", "walls_mint", "footwear_socks" }, types.Select(Chosen));
             Assert.Equal("Stripes Duvet", Session.Find("Duvet").GetComponent<Image>().sprite.name);
-            Assert.Equal(DefinitionManager.Instance.purchaseDefinition.purchasableItems.Find(i => i.GetPurchasableID() == "walls_mint").shopTint, GameFlowManager.Instance.GetWallColor());
+            Assert.Equal(new Color(0.8f, 0.92f, 0.85f), GameFlowManager.Instance.GetWallColor());
         }
     }
 
