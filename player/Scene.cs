@@ -170,14 +170,18 @@ public static partial class Scene
         return null;
     }
 
-    /// <summary>The menu button, the mood bar and the share button, drawn above the room.</summary>
+    /// <summary>
+    /// The mood bar and the share button, drawn above the room, and the menu button on a canvas of
+    /// its own (the game hides the top-level canvas while the menu button stays, e.g. under nested menus).
+    /// </summary>
     static void TopLevelCanvas()
     {
         GameObject top = Root(Canvas("Top Level Canvas", 10, false));
         topLevel = top.GetComponent<Canvas>();
         flow.topLevelUserInterfaceCanvas = top;
 
-        Button menu = Button("Menu Button", top.transform, -440, 860, flow, "StartMainOrInteractionMenu", label: "Menu");
+        GameObject menuCanvas = Root(Canvas("Menu Button Canvas", 10, false));
+        Button menu = Button("Menu Button", menuCanvas.transform, -440, 860, flow, "StartMainOrInteractionMenu", label: "Menu");
         flow.menuButton = menu.gameObject.AddComponent<CanvasGroup>();
 
         Button bar = Button("Mood Bar", top.transform, 0, 860, FindManager<SelfCareManager>(), "DoMoodUpdate");
@@ -225,7 +229,9 @@ public static partial class Scene
     {
         GameObject menuBackgroundCanvas = Root(Canvas("Menu Background Canvas", 20), false);
         menuBackground = menuBackgroundCanvas.GetComponent<CanvasGroup>();
-        menuBackground.alpha = 0f;
+        // Starts faded out, as the game's fades leave it: invisible and not catching taps while left
+        // active (GameFlowManager.CloseNestedMenu activates it without a fade).
+        for (System.Collections.IEnumerator fade = SelfCareUtil.FadeCanvas(menuBackground, 0f, 0f, 0f); fade.MoveNext(); ) { }
         Backdrop("Menu Background", menuBackgroundCanvas.transform, new Color(0f, 0f, 0f, 0.5f));
         flow.menuBackgroundCanvas = menuBackgroundCanvas;
 

@@ -360,7 +360,7 @@ public class AltarGame : MonoBehaviour
         // last place the thing had.
         if ( editedItem.ShouldRemoveFromAltar == true )
         {
-            if ( activeThing == editedItem )
+            if ( activeThing == editedItem.gameObject )
             {
                 activeThing = null;
             }

@@ -207,7 +207,7 @@ public class AltarThingDetailView : MonoBehaviour
         // Setting IsFlipped writes to the saved state immediately, but the altar object is updated
         // only when the view closes.
         currentThing.IsFlipped = isFlipped = !isFlipped;
-        FlipImage( isFlipped );
+        FlipImage( true );
         SetFlipButton( type );
     }
 

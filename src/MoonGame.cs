@@ -193,7 +193,7 @@ public class MoonGame : MonoBehaviour {
 
         for (int i = 0; i < spawnedClouds.Count; i++) {
             // Clears any clouds left from a previous session before new ones are spawned.
-            DestroyObject(spawnedClouds[i]);
+            DestroyObject(spawnedClouds[i].gameObject);
         }
         spawnedClouds.Clear();
 
@@ -214,7 +214,7 @@ public class MoonGame : MonoBehaviour {
 
     void OnDisable() {
         for (int i = 0; i < spawnedClouds.Count; i++) {
-            DestroyObject(spawnedClouds[i]);
+            DestroyObject(spawnedClouds[i].gameObject);
         }
         spawnedClouds.Clear();
     }
