@@ -364,7 +364,7 @@ public static partial class Scene
         };
         progression.calendarProgression.items.Add(new ProgressionDefinition.CalendarProgression.Item { ID = "Crystal", selfCareObject = ButtonOf("Crystal") });
         ProgressionDefinition.ObjectCollectionProgression collection = new ProgressionDefinition.ObjectCollectionProgression { ID = "Collection", uses = 3 };
-        collection.selfCareObjects.AddRange(new[] { ButtonOf("Candle"), ButtonOf("Journal") });
+        collection.selfCareObjects.AddRange(new[] { ButtonOf("Candle"), ButtonOf("Books") });
         collection.items.Add(new ProgressionDefinition.ObjectCollectionProgression.Item { ID = "Painting", selfCareObject = ButtonOf("Painting") });
         progression.objectCollectionProgression.Add(collection);
         ProgressionDefinition.ObjectMessProgression mess = new ProgressionDefinition.ObjectMessProgression { ID = "Mess" };

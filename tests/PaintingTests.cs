@@ -16,7 +16,7 @@ public class PaintingTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            // A prepared save: three uses of the Journal have unlocked the painting.
+            // A prepared save: three uses of the Candle or the Books have unlocked the painting.
             play.Edit(save => save.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false }));
             play.ToRoom();
             play.Do("click \"Painting Button\"", "wait 1");

@@ -1,0 +1,68 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ProgressionTests
+{
+    static void SetMood(GameState state, float mood)
+    {
+        typeof(SelfCareState).GetField("mood", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(state.state, mood);
+    }
+
+    [Fact]
+    public void ObjectsUnlockedBeforeAreNotUnlockedAgainByARestartingMiniGame()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Edit(state =>
+            {
+                SetMood(state, 79.5f);
+                state.objectStates.Find(o => o.definitionID == "Books").progressionUses = 2;
+                state.progressionState.altarState.selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Altar Button", needsFeedback = false });
+                state.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false });
+            });
+            MoonTests.Dismiss(play);
+            play.Do("click \"Books Button\"", "wait 1");
+            MoonTests.Dismiss(play);
+            for (int row = 0; row < 2; row++)
+                for (int i = 0; i < 12; i++) play.Do("drag \"Letter " + row + "-" + i + "\" \"Slot " + row + "-" + i + "\"");
+            play.Do("wait 3");
+            Assert.Single(GameState.Instance.state.altarState.altarThings);
+            Assert.Single(GameState.Instance.progressionState.altarState.selfCareObjects);
+            Assert.Single(GameState.Instance.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects);
+        }
+    }
+
+    [Fact]
+    public void AMiniGameEndsWhenNoThingCanBeFound()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Edit(state => SetMood(state, 79.5f));
+            MoonTests.Dismiss(play);
+            DefinitionManager.Instance.interactionDefinitions.altarGameDefinition.thingDefinitions.ForEach(t => t.canBeFoundRandomly = false);
+            play.Do("click \"Journal Button\"", "wait 1");
+            MoonTests.Dismiss(play);
+            play.Do("click \"Close Journal\"", "wait 2");
+            MoonTests.Dismiss(play);
+            Assert.Equal(SelfCareState.MoodLevel.VeryGoodMood, GameState.Instance.state.CalculateCurrentMoodLevel());
+            Assert.Equal(GameFlowManager.GameFlowState.Room, GameFlowManager.Instance.state);
+            Assert.DoesNotContain("Journal Game", play.Screen());
+        }
+    }
+
+    [Fact]
+    public void ThingsFoundAfterARestartGetNewIDs()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Do("click \"Debug Button\"", "click DEBUG_ADD_ALTAR_THING", "click \"Close Debug\"");
+            play.Restart();
+            play.Do("click \"Debug Button\"", "click DEBUG_ADD_ALTAR_THING", "click \"Close Debug\"");
+            Assert.Equal(new[] { 0, 1 }, GameState.Instance.state.altarState.altarThings.Select(t => t.thingID));
+        }
+    }
+}
