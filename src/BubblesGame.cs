@@ -95,6 +95,10 @@ public class BubblesGame : MonoBehaviour
 
     int currentResolution;
 
+    int maxResolution;
+
+    FlockingAlgorithm flockingAlgorithm;
+
     bool touched;
 
     bool needsSound;
@@ -172,14 +176,10 @@ public class BubblesGame : MonoBehaviour
         // Time since the cycle began; with startLifetime 6 and timeLeft 4.5 this is 1.5 s.
         float time = sourcePetal.main.startLifetime.constant - timeLeft;
         int lastResolution = currentResolution;
-        ////
-        // We do "min" in case the mood goes up while the flower is still huge-ifying.
-        int unclampedMoodValueForResolution = petalResolutions.GetValue(GameState.Instance.state.CalculateCurrentMoodLevel());
-        // Particle count grows as emitRate × elapsed time, capped by the current mood's
-        // resolution. With emitRate 20 and 1.5 s that is 30 unless the mood allows fewer.
-        currentResolution = Mathf.Min((int)(emitRate * time), unclampedMoodValueForResolution);
-        // Can be zero or negative if the mood cap drops mid-cycle; only new particles from
-        // lastResolution upward get their starting force and colour.
+        // Particle count grows as emitRate × elapsed time, capped by the resolution of the mood
+        // the cycle started in. With emitRate 20 and 1.5 s that is 30 unless the mood allows fewer.
+        currentResolution = Mathf.Min((int)(emitRate * time), maxResolution);
+        // Only new particles from lastResolution upward get their starting force and colour.
         int deltaResolution = currentResolution - lastResolution;
         sourcePetal.Emit(deltaResolution);
 
@@ -188,7 +188,6 @@ public class BubblesGame : MonoBehaviour
         sourceParticles = new ParticleSystem.Particle[currentResolution];
         sourcePetal.GetParticles(sourceParticles);
 
-        FlockingAlgorithm flockingAlgorithm = ChooseFlockingAlgorithm();
         for (int i = lastResolution; i < currentResolution; ++i)
         {
             var particle = sourceParticles[i];
@@ -272,8 +271,11 @@ public class BubblesGame : MonoBehaviour
 
         currentResolution = 0;
 
+        // The mood at the start of the cycle picks its resolution and flock for the whole cycle.
         SelfCareState.MoodLevel moodState = GameState.Instance.state.CalculateCurrentMoodLevel();
-        int maxResolution = petalResolutions.GetValue(moodState);
+        maxResolution = petalResolutions.GetValue(moodState);
+        flockingAlgorithm = ChooseFlockingAlgorithm();
+        flockingAlgorithm.Clear();
 
         sourceParticleColors = new Color[maxResolution];
         sourceParticleRotationSteps = new int[maxResolution];
@@ -310,8 +312,6 @@ public class BubblesGame : MonoBehaviour
             AudioManager.Instance.PlayInteractionSoundsA(startClip, startVolume, 1.0f);
             needsSound = false;
         }
-
-        FlockingAlgorithm flockingAlgorithm = ChooseFlockingAlgorithm();
 
         flockingAlgorithm.modifiers.Clear();
         var influencer = attractor.GetComponent<FlockingInfluencer>();
