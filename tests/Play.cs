@@ -60,6 +60,12 @@ public sealed class Play : IDisposable
     public void ToRoom()
     {
         Do("wait 0.5", "click \"Accept Button\"", "wait 0.5");
+        TapThroughTutorial();
+    }
+
+    /// <summary>Taps the tutorial on screen step by step until it closes.</summary>
+    public void TapThroughTutorial()
+    {
         while (Screen().Contains("Tutorial Background")) Do("wait 1", "click \"Tutorial Background\"", "wait 1");
     }
 
