@@ -48,4 +48,3 @@ public class CrystalTests
         return melody;
     }
 }
-

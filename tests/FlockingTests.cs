@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,7 +8,6 @@ public class FlockingTests
     [Fact]
     public void IndividualsKeepApartAndFollowAnAttractor()
     {
-        Engine.Reset();
         FlockingAlgorithm flock = new GameObject("Flock").AddComponent<FlockingAlgorithm>();
         FlockingInfluencer attractor = new GameObject("Attractor").AddComponent<FlockingInfluencer>();
         attractor.transform.localPosition = new Vector3(250, 0, 0);
