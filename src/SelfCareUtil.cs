@@ -387,9 +387,10 @@ public static class SelfCareUtil
     }
 
     /// <summary>
-    /// Where the touch is relative to the object: the touch's world point on the object's plane
-    /// minus the object's world position, in world units. Callers multiply by
-    /// Canvas.referencePixelsPerUnit to get canvas pixels. Zero when the point cannot be found.
+    /// The touch's world point on the object's plane, in world units (the space of
+    /// transform.position). For an object at the world origin, callers multiply by
+    /// Canvas.referencePixelsPerUnit to get the touch in its canvas pixels. Zero when the point
+    /// cannot be found.
     /// </summary>
     public static Vector3 CalcTouchPositionForObject(GameObject obj)
     {
@@ -399,7 +400,7 @@ public static class SelfCareUtil
             return Vector3.zero;
         }
 
-        return touchWorldPosition - obj.transform.position;
+        return touchWorldPosition;
     }
 
     /// <summary>
