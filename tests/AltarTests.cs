@@ -16,7 +16,7 @@ public class AltarTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            MoonTests.Open(play, "Altar", "DEBUG_ADD_ALTAR_THING", "DEBUG_ADD_ALTAR_THING");
+            play.Open("Altar", "DEBUG_ADD_ALTAR_THING", "DEBUG_ADD_ALTAR_THING");
             play.Do("wait 2");
             Vector2 from = new Vector2(Things()[0].x, Things()[0].y);
             play.Do("drag \"Altar Thing(Clone)\" \"Altar Shelf 1\"", "wait 2");
@@ -29,15 +29,13 @@ public class AltarTests
             play.Do("click \"Altar Shelf 0\"", "wait 1", "click \"Grid Thing(Clone)\"", "wait 1");
             Assert.Equal(2, OnAltar());
 
-            play.Do("click \"Menu Button\"", "wait 1", "click Backdrop", "wait 1");
-            Assert.Contains("Velvet backdrop", play.Screen());
-            play.Do("click \"Interaction Customization Options Canvas/Interaction Customization Options Group/Close Button\"", "wait 1");
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
+            Assert.Contains("Velvet backdrop", play.CustomizationPage("Backdrop"));
+            play.CloseGame();
             Assert.DoesNotContain("Altar Shelf 0", play.Screen());
             Vector2 moved = new Vector2(Things()[0].x, Things()[0].y);
 
             play.Restart();
-            MoonTests.Dismiss(play);
+            play.Dismiss();
             Assert.Equal(moved, new Vector2(Things()[0].x, Things()[0].y));
             Assert.True(Things()[1].onAltar && Things()[1].isFlipped);
             play.Do("click \"Altar Button\"", "wait 1", "click \"Altar Thing(Clone)#2\"", "wait 1");
@@ -53,7 +51,7 @@ public class AltarTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            MoonTests.Open(play, "Altar", "DEBUG_ADD_ALTAR_THING");
+            play.Open("Altar", "DEBUG_ADD_ALTAR_THING");
             play.Do("click \"Altar Thing(Clone)\"", "wait 1", "click \"Flip Button\"", "click \"Flip Button\"");
             Assert.False(Things()[0].isFlipped);
             Assert.Equal(1f, Session.Find("Thing Preview").transform.localScale.x);
@@ -66,7 +64,7 @@ public class AltarTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            MoonTests.Open(play, "Altar", "DEBUG_ADD_ALTAR_THING");
+            play.Open("Altar", "DEBUG_ADD_ALTAR_THING");
             GameObject thing = Session.Find("Altar Thing(Clone)");
             AltarGame game = Session.Find("Altar Game(Clone)").GetComponent<AltarGame>();
             play.Do("touch \"Altar Thing(Clone)\"", "move 540 1000");

@@ -8,7 +8,7 @@ public class BooksTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Do("click \"Books Button\"", "wait 1", "click \"Tutorial Background\"", "wait 1");
+            play.Open("Books");
             float mood = GameState.Instance.state.GetMood();
             string phrase = Letters(play.Screen());
             for (int row = 0; row < 2; row++)

@@ -4,15 +4,6 @@ using Xunit;
 
 public class BubblesTests
 {
-    static Play Open()
-    {
-        Play play = new Play();
-        play.ToRoom();
-        play.Do("click \"Bubbles Button\"", "wait 1");
-        play.TapThroughTutorial();
-        return play;
-    }
-
     /// <summary>The petals' mean distance from a point of the kaleidoscope, in canvas pixels from its centre.</summary>
     static float MeanDistance(Vector2 point)
     {
@@ -29,8 +20,10 @@ public class BubblesTests
     [Fact]
     public void TouchedCycleGathersPetalsFinishesAndRestarts()
     {
-        using (Play play = Open())
+        using (Play play = new Play())
         {
+            play.ToRoom();
+            play.Open("Bubbles");
             Vector2 finger = new Vector2(300, 100);
             play.Do("wait 1");
             float before = MeanDistance(finger);
@@ -41,9 +34,8 @@ public class BubblesTests
             play.Do("click \"Voice Background\"", "wait 1");
             Assert.True(Session.Find("Source Petals").GetComponent<ParticleSystem>().particleCount > 0);
 
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Customization 0\"", "wait 1");
-            Assert.Contains("Stars", play.Screen());
-            play.Do("click \"Close Button\"", "wait 1", "click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 2");
+            Assert.Contains("Stars", play.CustomizationPage("Customization 0"));
+            play.CloseGame(2);
             Assert.DoesNotContain("Bubbles Game", play.Screen());
             Assert.Contains("Bubbles Button", play.Screen());
         }
@@ -53,8 +45,10 @@ public class BubblesTests
     [Fact]
     public void MoodChangeInMidCycleStillEndsTheCycle()
     {
-        using (Play play = Open())
+        using (Play play = new Play())
         {
+            play.ToRoom();
+            play.Open("Bubbles");
             SelfCareState.MoodLevel level = GameState.Instance.state.CalculateCurrentMoodLevel();
             play.Do("wait 1", "click \"Debug Button\"", "click DEBUG_ADD_MOOD", "click DEBUG_ADD_MOOD", "click DEBUG_ADD_MOOD", "click \"Close Debug\"");
             Assert.NotEqual(level, GameState.Instance.state.CalculateCurrentMoodLevel());

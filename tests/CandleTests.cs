@@ -5,20 +5,13 @@ public class CandleTests
 {
     static float Mood { get { return GameState.Instance.state.GetMood(); } }
 
-    /// <summary>Taps the room object and through its first tutorial.</summary>
-    static void Open(Play play, string name)
-    {
-        play.Do("click \"" + name + " Button\"", "wait 1");
-        while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
-    }
-
     [Fact]
     public void CandleLitPastALoopAndClosedFromTheMenuRaisesTheMood()
     {
         using (Play play = new Play())
         {
             play.ToRoom();
-            Open(play, "Candle");
+            play.Open("Candle");
             play.Do("click \"Menu Button\"", "wait 1", "click Glow", "wait 1");
             Assert.Contains("Golden Glow | ", play.Screen());
             play.Do("click \"Box 1\"", "wait 1", "click \"Buy Button\"", "wait 1", "click \"Interaction Customization Options Group/Close Button\"", "wait 1");
@@ -30,7 +23,7 @@ public class CandleTests
             Assert.NotNull(GameObject.Find("Glow soft(Clone)"));
             float lit = Mood;
             Assert.True(lit > before);
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
+            play.CloseGame();
             Assert.True(Mood > lit);
             Assert.DoesNotContain("Candle Game", play.WaitFor("button Candle Button\n"));
         }
@@ -42,7 +35,7 @@ public class CandleTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            Open(play, "Candle");
+            play.Open("Candle");
             play.Do("click Candle", "wait 101");
             float capped = Mood;
             play.Do("wait 20");

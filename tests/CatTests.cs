@@ -3,19 +3,13 @@ using Xunit;
 
 public class CatTests
 {
-    static Play OpenCat()
-    {
-        Play play = new Play();
-        play.ToRoom();
-        play.Do("click \"Cat Button\"", "wait 1", "click \"Tutorial Background\"", "wait 1");
-        return play;
-    }
-
     [Fact]
     public void StrokingTheCatLiftsTheMoodAndTheMenuClosesIt()
     {
-        using (Play play = OpenCat())
+        using (Play play = new Play())
         {
+            play.ToRoom();
+            play.Open("Cat");
             float mood = GameState.Instance.state.GetMood();
             play.Do("touch \"Cat Body\"", "move \"Fur\"", "wait 1");
             Assert.NotEqual(0, Session.Find("Fur Holder").transform.childCount);
@@ -33,8 +27,10 @@ public class CatTests
     [Fact]
     public void OnlyThePartsUnderTheFingerReact()
     {
-        using (Play play = OpenCat())
+        using (Play play = new Play())
         {
+            play.ToRoom();
+            play.Open("Cat");
             Animator whisker = Session.Find("Whisker Left 1").GetComponent<Animator>();
             Animator eye = Session.Find("Eye Left").GetComponent<Animator>();
             Assert.False(whisker.GetBool("react") || eye.GetBool("reactMainEye"));

@@ -6,16 +6,6 @@ public class ClothesTests
 {
     static ClothesTileController[] Tiles() { return Object.FindObjectsOfType<ClothesTileController>(); }
 
-    /// <summary>The mess of a new day, then the clothes opened from the room.</summary>
-    static void OpenClothes(Play play)
-    {
-        play.ToRoom();
-        play.Do("click \"Debug Button\"", "click DEBUG_ADD_DAY", "click \"Close Debug\"", "wait 1");
-        while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
-        play.Do("click \"Clothes Button\"", "wait 1");
-        while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
-    }
-
     /// <summary>One finger traced through the two rows of a first board (one colour), then lifted; the next board follows the voice line.</summary>
     static void TraceBoard(Play play)
     {
@@ -31,7 +21,8 @@ public class ClothesTests
     {
         using (Play play = new Play())
         {
-            OpenClothes(play);
+            play.ToRoom();
+            play.Open("Clothes", "DEBUG_ADD_DAY");
             Assert.Equal(10, Tiles().Count(t => t.state == ClothesTileState.Idle));
             // The chain's sound is pitched by the row's note in the default melody as long as the board is high (6 rows).
             TraceBoard(play);
@@ -39,10 +30,8 @@ public class ClothesTests
             Assert.Equal(1, GameState.Instance.FindSelfCareObjectState("Clothes".GetHashCode()).totalUses);
             Assert.Equal(10, Tiles().Count(t => t.state == ClothesTileState.Idle));
 
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Customization 0\"", "wait 1");
-            Assert.Contains("Bold | 0.99", play.Screen());
-            play.Do("click \"Interaction Customization Options Group/Close Button\"", "wait 1");
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1.5");
+            Assert.Contains("Bold | 0.99", play.CustomizationPage("Customization 0"));
+            play.CloseGame(1.5f);
             Assert.Contains("Clothes Button", play.Screen());
             Assert.DoesNotContain("Customization 0", play.Screen());
             play.Restart();
@@ -55,7 +44,8 @@ public class ClothesTests
     {
         using (Play play = new Play())
         {
-            OpenClothes(play);
+            play.ToRoom();
+            play.Open("Clothes", "DEBUG_ADD_DAY");
             TraceBoard(play);
             TraceBoard(play);
             Assert.Contains(Tiles(), t => t.state == ClothesTileState.Disabled);

@@ -11,18 +11,14 @@ public class CrystalTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Do("click \"Debug Button\"", "click DEBUG_ADD_DAY", "click DEBUG_ADD_DAY", "click DEBUG_ADD_DAY", "click DEBUG_ADD_DAY", "click \"Close Debug\"");
-            play.TapThroughTutorial();
-            play.Do("click \"Crystal Button\"");
-            play.TapThroughTutorial();
+            play.Open("Crystal", "DEBUG_ADD_DAY", "DEBUG_ADD_DAY", "DEBUG_ADD_DAY", "DEBUG_ADD_DAY");
             foreach (int crystal in Listen(play)) play.Do("click \"Crystal " + crystal + "\"", "wait 0.7");
             play.WaitFor("Tap to continue");
             play.Do("click \"Voice Background\"", "wait 1");
             Assert.NotEmpty(Listen(play));
 
-            play.Do("click \"Menu Button\"", "wait 1", "click Crystals", "wait 1");
-            Assert.Contains("Rose Crystals", play.Screen());
-            play.Do("click \"Close Button\"", "wait 1", "click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 2");
+            Assert.Contains("Rose Crystals", play.CustomizationPage("Crystals"));
+            play.CloseGame(2);
             Assert.DoesNotContain("Crystal 1", play.Screen());
             Assert.Contains("Crystal Button", play.Screen());
         }

@@ -2,20 +2,15 @@ using Xunit;
 
 public class JournalTests
 {
-    static void Open(Play play)
-    {
-        play.Do("click \"Journal Button\"", "wait 1");
-        while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
-    }
-
     [Fact]
     public void JournalClosedFromTheMenuKeepsTheAnswerAndGoesBackToTheRoom()
     {
         using (Play play = new Play())
         {
             play.ToRoom();
-            Open(play);
-            play.Do("set Answer \"The sun came out\"", "click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
+            play.Open("Journal");
+            play.Do("set Answer \"The sun came out\"");
+            play.CloseGame();
             play.WaitFor("Tap to continue");
             play.Do("click \"Voice Background\"", "wait 1");
             Assert.DoesNotContain("Journal Game", play.Screen());
@@ -34,7 +29,7 @@ public class JournalTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            Open(play);
+            play.Open("Journal");
             play.Do("click \"Menu Button\"", "wait 1", "click Prompts", "wait 1", "set Questions 2");
             Assert.Contains("\"What would you like to let go of?\"", play.Screen());
             play.Do("click \"Close Journal\"", "wait 1");

@@ -12,8 +12,7 @@ public class MassagerTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Do("click \"Massager Button\"", "wait 1");
-            play.TapThroughTutorial();
+            play.Open("Massager");
             Image shape = Session.Find("Touch Receiver").GetComponent<Image>();
             Vector2 size = shape.rectTransform.sizeDelta;
             List<string> rub = new List<string> { "touch 540 960" };
@@ -29,9 +28,8 @@ public class MassagerTests
             play.Do("click \"Voice Background\"", "wait 1");
             Assert.Equal(1f, ((Texture2D)shape.material.mainTexture).GetPixel((int)size.x / 2, (int)size.y / 2).a);
 
-            play.Do("click \"Menu Button\"", "wait 1", "click Scenes", "wait 1");
-            Assert.Contains("Meadow", play.Screen());
-            play.Do("click \"Close Button\"", "wait 1", "click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 2");
+            Assert.Contains("Meadow", play.CustomizationPage("Scenes"));
+            play.CloseGame(2);
             Assert.DoesNotContain("Massager Game", play.Screen());
             Assert.Contains("Massager Button", play.Screen());
         }

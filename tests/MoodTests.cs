@@ -5,11 +5,6 @@ using Xunit;
 
 public class MoodTests
 {
-    static void SetMood(GameState state, float mood)
-    {
-        typeof(SelfCareState).GetField("mood", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(state.state, mood);
-    }
-
     [Fact]
     public void TimeAwayLowersTheMoodAndAnHourAwayRerollsIt()
     {
@@ -18,14 +13,14 @@ public class MoodTests
             play.ToRoom();
             play.Edit(state =>
             {
-                SetMood(state, 60f);
+                Play.SetMood(state, 60f);
                 state.state.lastTimePlayedUtc = SelfCareUtil.UtcTimeNow() - 30 * 60;
             });
             Assert.Equal(35f, GameState.Instance.state.GetMood(), 1);
 
             play.Edit(state =>
             {
-                SetMood(state, 60f);
+                Play.SetMood(state, 60f);
                 state.state.lastTimePlayedUtc = SelfCareUtil.UtcTimeNow() - 61 * 60;
             });
             Assert.InRange(GameState.Instance.state.GetMood(), 1f, 10f);
@@ -53,7 +48,7 @@ public class MoodTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Edit(state => SetMood(state, 95f));
+            play.Edit(state => Play.SetMood(state, 95f));
             play.Do("wait 4", "click \"Tutorial Background\"", "wait 1", "click \"Mood Bar\"", "wait 1");
             SelfCareDefinition selfCare = DefinitionManager.Instance.selfCareDefinition;
             IEnumerable<string> lines = selfCare.affirmationText.veryGoodMoodText.SelectMany(line => selfCare.variables[0].possibleValues.Select(v => line.Replace("[friend]", v)));

@@ -19,8 +19,7 @@ public class PaintingTests
             // A prepared save: three uses of the Candle or the Books have unlocked the painting.
             play.Edit(save => save.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false }));
             play.ToRoom();
-            play.Do("click \"Painting Button\"", "wait 1");
-            while (play.Screen().Contains("Tutorial Background")) play.Do("click \"Tutorial Background\"", "wait 1");
+            play.Open("Painting");
 
             Assert.True(Shuffled());
             for (int i = 0; i < 12 && Shuffled(); i++)
@@ -36,10 +35,8 @@ public class PaintingTests
             Assert.Equal(1, GameState.Instance.FindSelfCareObjectState("Painting".GetHashCode()).totalUses);
             Assert.True(Shuffled());
 
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Customization 0\"", "wait 1");
-            Assert.Contains("Night Sky | 0.99", play.Screen());
-            play.Do("click \"Interaction Customization Options Group/Close Button\"", "wait 1");
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1.5");
+            Assert.Contains("Night Sky | 0.99", play.CustomizationPage("Customization 0"));
+            play.CloseGame(1.5f);
             Assert.Contains("Painting Button", play.Screen());
             Assert.DoesNotContain("Customization 0", play.Screen());
         }

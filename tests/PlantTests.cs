@@ -12,7 +12,7 @@ public class PlantTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Do("click \"Plant Button\"", "wait 1", "click \"Tutorial Background\"", "wait 1");
+            play.Open("Plant");
             float before = Mood;
             play.Do("wait 37");
             Assert.True(Mood > before);
@@ -27,7 +27,8 @@ public class PlantTests
             play.Do("click \"Menu Button\"", "wait 1", "click Pace", "wait 1", "click \"Toggle 0\"", "click \"Toggle Options Group/Close Button\"", "wait 1");
             Assert.Equal("Calm", GameState.Instance.optionsState.options.Find(o => o.type == OptionsItemType.BreathePattern).option);
 
-            play.Do("wait 13", "click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
+            play.Do("wait 13");
+            play.CloseGame();
             Assert.DoesNotContain("Plant Breathe Game", play.WaitFor("button Plant Button\n"));
         }
     }

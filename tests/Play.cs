@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -72,13 +74,62 @@ public sealed class Play : IDisposable
     public void ToRoom()
     {
         Do("wait 0.5", "click \"Accept Button\"", "wait 0.5");
-        TapThroughTutorial();
+        TapThrough("Tutorial");
     }
 
-    /// <summary>Taps the tutorial on screen step by step until it closes.</summary>
-    public void TapThroughTutorial()
+    /// <summary>Taps through any tutorial or voice line on screen.</summary>
+    public void Dismiss()
     {
-        while (Screen().Contains("Tutorial Background")) Do("wait 1", "click \"Tutorial Background\"", "wait 1");
+        TapThrough("Tutorial", "Voice");
+    }
+
+    /// <summary>Taps the first of the backgrounds ("Tutorial", "Voice") on screen step by step, a second's wait either side, until none is.</summary>
+    void TapThrough(params string[] backgrounds)
+    {
+        for (string shown = Shown(backgrounds); shown != null; shown = Shown(backgrounds))
+            Do("wait 1", "click \"" + shown + " Background\"", "wait 1");
+    }
+
+    /// <summary>The first of the backgrounds the screen shows, or null.</summary>
+    string Shown(string[] backgrounds)
+    {
+        string screen = Screen();
+        return Array.Find(backgrounds, b => screen.Contains(b + " Background"));
+    }
+
+    /// <summary>From the room: the debug helpers' buttons (if any), then the room object's mini-game, tapping through what it says.</summary>
+    public void Open(string roomObject, params string[] debugHelpers)
+    {
+        if (debugHelpers.Length > 0)
+        {
+            Do("click \"Debug Button\"");
+            foreach (string helper in debugHelpers) Do("click " + helper);
+            Do("click \"Close Debug\"", "wait 1");
+        }
+        Dismiss();
+        Do("click \"" + roomObject + " Button\"", "wait 1");
+        Dismiss();
+    }
+
+    /// <summary>From a mini-game: the menu's customization page (by name or label); returns its screen, then closes it.</summary>
+    public string CustomizationPage(string page)
+    {
+        Do("click \"Menu Button\"", "wait 1", "click \"" + page + "\"", "wait 1");
+        string screen = Screen();
+        Do("click \"Interaction Customization Options Group/Close Button\"", "wait 1");
+        return screen;
+    }
+
+    /// <summary>From a mini-game: the menu's close button, then the seconds' wait.</summary>
+    public void CloseGame(float seconds = 1f)
+    {
+        Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait " + seconds.ToString(CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>Sets the saved mood as it is kept (a private field), as a test's own setup.</summary>
+    public static void SetMood(GameState state, float mood)
+    {
+        typeof(SelfCareState).GetField("mood", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(state.state, mood);
     }
 
     public void Dispose()

@@ -4,11 +4,6 @@ using Xunit;
 
 public class ProgressionTests
 {
-    static void SetMood(GameState state, float mood)
-    {
-        typeof(SelfCareState).GetField("mood", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(state.state, mood);
-    }
-
     [Fact]
     public void ObjectsUnlockedBeforeAreNotUnlockedAgainByARestartingMiniGame()
     {
@@ -17,14 +12,12 @@ public class ProgressionTests
             play.ToRoom();
             play.Edit(state =>
             {
-                SetMood(state, 79.5f);
+                Play.SetMood(state, 79.5f);
                 state.objectStates.Find(o => o.definitionID == "Books").progressionUses = 2;
                 state.progressionState.altarState.selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Altar Button", needsFeedback = false });
                 state.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button", needsFeedback = false });
             });
-            MoonTests.Dismiss(play);
-            play.Do("click \"Books Button\"", "wait 1");
-            MoonTests.Dismiss(play);
+            play.Open("Books");
             for (int row = 0; row < 2; row++)
                 for (int i = 0; i < 12; i++) play.Do("drag \"Letter " + row + "-" + i + "\" \"Slot " + row + "-" + i + "\"");
             play.Do("wait 3");
@@ -40,13 +33,11 @@ public class ProgressionTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            play.Edit(state => SetMood(state, 79.5f));
-            MoonTests.Dismiss(play);
+            play.Edit(state => Play.SetMood(state, 79.5f));
             DefinitionManager.Instance.interactionDefinitions.altarGameDefinition.thingDefinitions.ForEach(t => t.canBeFoundRandomly = false);
-            play.Do("click \"Journal Button\"", "wait 1");
-            MoonTests.Dismiss(play);
+            play.Open("Journal");
             play.Do("click \"Close Journal\"", "wait 2");
-            MoonTests.Dismiss(play);
+            play.Dismiss();
             Assert.Equal(SelfCareState.MoodLevel.VeryGoodMood, GameState.Instance.state.CalculateCurrentMoodLevel());
             Assert.Equal(GameFlowManager.GameFlowState.Room, GameFlowManager.Instance.state);
             Assert.DoesNotContain("Journal Game", play.Screen());

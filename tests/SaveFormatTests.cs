@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,7 +7,7 @@ public class SaveFormatTests
     public void GameStateRoundTripsThroughJsonUtilityAndOldVersionsAreRefused()
     {
         GameState saved = new GameState();
-        typeof(SelfCareState).GetField("mood", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(saved.state, 42.5f);
+        Play.SetMood(saved, 42.5f);
         AltarState.AltarThing thing = new AltarState.AltarThing { definitionID = "Altar_Shell" };
         thing.personalNotes[3] = "a note";
         saved.state.altarState.altarThings.Add(thing);

@@ -11,7 +11,7 @@ public class TarotTests
         using (Play play = new Play())
         {
             play.ToRoom();
-            MoonTests.Open(play, "Tarot", "DEBUG_ADD_DAY", "DEBUG_ADD_DAY");
+            play.Open("Tarot", "DEBUG_ADD_DAY", "DEBUG_ADD_DAY");
             GameObject card = Session.Find("Tarot Card(Clone)");
             Vector3 from = card.transform.localPosition;
             play.Do("drag \"Tarot Card(Clone)\" \"Tarot Card(Clone)#5\"", "wait 0.5");
@@ -28,19 +28,17 @@ public class TarotTests
             play.Do("click \"Share Button\"", "wait 0.5");
             Assert.Equal("Our cards", NativeShare.shared.Single()[0]);
 
-            MoonTests.Dismiss(play);
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
-            MoonTests.Dismiss(play);
+            play.Dismiss();
+            play.CloseGame();
+            play.Dismiss();
             play.Do("click \"Tarot Button\"", "wait 1");
             Assert.Single(Engine.AllGameObjects(), go => go.activeInHierarchy && go.name == "Tarot Card(Clone)");
             Assert.Contains(definition.cardTitle, play.Screen());
 
-            play.Do("click \"Menu Button\"", "wait 1", "click Decks", "wait 1");
-            Assert.Contains("Gilded deck", play.Screen());
-            play.Do("click \"Interaction Customization Options Canvas/Interaction Customization Options Group/Close Button\"", "wait 1");
+            Assert.Contains("Gilded deck", play.CustomizationPage("Decks"));
             play.Do("click \"Menu Button\"", "wait 1", "click Reversals", "wait 1", "click On", "click \"Toggle Options Canvas/Toggle Options Group/Close Button\"", "wait 1");
             Assert.Equal("On", TarotGame.GetReversalsOption());
-            play.Do("click \"Menu Button\"", "wait 1", "click \"Close Interaction Button\"", "wait 1");
+            play.CloseGame();
             Assert.DoesNotContain("Tarot Card(Clone)", play.Screen());
         }
     }
