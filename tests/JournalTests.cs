@@ -15,6 +15,8 @@ public class JournalTests
             play.Do("click \"Voice Background\"", "wait 1");
             Assert.DoesNotContain("Journal Game", play.Screen());
             Assert.Contains("button Journal Button\n", play.Screen());
+            play.Do("click \"Journal Button\"", "wait 1");
+            Assert.Contains(DefinitionManager.Instance.FindSelfCareObjectDefinition("Journal".GetHashCode()).configValues.waitText.GetText(GameState.Instance.state.CalculateCurrentMoodLevel()), line => play.Screen().Contains(line));
 
             play.Restart();
             JournalState.JournalEntry entry = Assert.Single(GameState.Instance.state.journalState.journalEntries);
