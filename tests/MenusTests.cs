@@ -111,6 +111,29 @@ public class MenusTests
     }
 
     [Fact]
+    public void AMiniGamesPageSortsTheDefaultFirstAndShowsAPaidItemAsOwned()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            var items = DefinitionManager.Instance.purchaseDefinition.purchasableItems;
+            PurchasableItemDefinition warm = items.Find(i => i.GetPurchasableID() == "candle_warm");
+            items.Remove(warm);
+            items.Add(warm);
+            warm.sortOrder = 9;
+            play.Open("Candle");
+            Tap(play, "Menu Button", "Glow");
+            InteractionCustomizationItemController box = Session.Find("Box 2").GetComponent<InteractionCustomizationItemController>();
+            Assert.Equal("Warm Glow", Session.Find("Box 0").GetComponent<InteractionCustomizationItemController>().title.text);
+            Assert.Equal("Golden Glow | 0.99", box.title.text);
+            StoreStandIn.AnswerPaid(true);
+            try { Tap(play, "Box 2", "Buy Button"); }
+            finally { StoreStandIn.AnswerPaid(false); StoreStandIn.owned.Clear(); }
+            Assert.Equal("Golden Glow", box.title.text);
+        }
+    }
+
+    [Fact]
     public void TheDefaultItemComesFirstWhateverItsSortOrder()
     {
         using (Play play = new Play())
