@@ -130,15 +130,5 @@ namespace UnityEngine
         public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         public Vector2 pivot { get { return new Vector2(0.5f, 0.5f); } }
         public Rect rect { get { return new Rect(-m_SizeDelta.x / 2, -m_SizeDelta.y / 2, m_SizeDelta.x, m_SizeDelta.y); } }
-
-        /// <summary>The four corners in world space, as Unity gives them (bottom-left first, clockwise).</summary>
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.x, r.y));
-            corners[1] = TransformPoint(new Vector3(r.x, r.y + r.height));
-            corners[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height));
-            corners[3] = TransformPoint(new Vector3(r.x + r.width, r.y));
-        }
     }
 }

@@ -91,11 +91,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
-    }
-
     public class Text : MaskableGraphic
     {
         [SerializeField] internal string m_Text = "";
