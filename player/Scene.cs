@@ -21,7 +21,6 @@ public static partial class Scene
     static GameStateManager gameStateManager;
     static Transform room;
     static CanvasGroup menuBackground;
-    static Canvas topLevel;
 
     /// <summary>A room object and the mini-game prefab it opens (null: an instant object).</summary>
     class RoomObject
@@ -177,7 +176,6 @@ public static partial class Scene
     static void TopLevelCanvas()
     {
         GameObject top = Root(Canvas("Top Level Canvas", 10, false));
-        topLevel = top.GetComponent<Canvas>();
         flow.topLevelUserInterfaceCanvas = top;
 
         GameObject menuCanvas = Root(Canvas("Menu Button Canvas", 10, false));
@@ -203,9 +201,9 @@ public static partial class Scene
         flow.moodBarButton = bar.GetComponent<Image>();
         Set(moodManager, "moodBar", bar.gameObject);
 
-        Button share = Button("Share Button", top.transform, 440, 860, label: "Share");
-        share.gameObject.SetActive(false);
         ImageShareController shareController = Manager<ImageShareController>("Image Share Controller");
+        Button share = Button("Share Button", top.transform, 440, 860, shareController, "OnShareButtonClick", label: "Share");
+        share.gameObject.SetActive(false);
         Set(shareController, "shareButton", share.gameObject);
     }
 
@@ -231,7 +229,8 @@ public static partial class Scene
         menuBackground = menuBackgroundCanvas.GetComponent<CanvasGroup>();
         // Starts faded out, as the game's fades leave it: invisible and not catching taps while left
         // active (GameFlowManager.CloseNestedMenu activates it without a fade).
-        for (System.Collections.IEnumerator fade = SelfCareUtil.FadeCanvas(menuBackground, 0f, 0f, 0f); fade.MoveNext(); ) { }
+        menuBackground.alpha = 0f;
+        menuBackground.blocksRaycasts = false;
         Backdrop("Menu Background", menuBackgroundCanvas.transform, new Color(0f, 0f, 0f, 0.5f));
         flow.menuBackgroundCanvas = menuBackgroundCanvas;
 
@@ -386,6 +385,6 @@ public static partial class Scene
         Button("Continue", debug.transform, -260, -300, menu, "Continue", label: "Continue");
         Button("Reset Save Game", debug.transform, 260, -300, menu, "ResetSaveGame", label: "Reset Save Game");
         Button("Close Debug", debug.transform, 0, -600, debug, "SetActive", false, "Close");
-        Button("Debug Button", topLevel.transform, 440, -900, debug, "SetActive", true, "Debug");
+        Button("Debug Button", flow.topLevelUserInterfaceCanvas.transform, 440, -900, debug, "SetActive", true, "Debug");
     }
 }

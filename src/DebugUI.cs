@@ -34,9 +34,6 @@ public class DebugUI : MonoBehaviour
     [SerializeField]
     private Image bar;
 
-    // Older lines are dropped so the panel does not grow without limit.
-    private static readonly int MAX_LINES = 20;
-
     #endregion
 
     #region Unity Interface
@@ -83,15 +80,7 @@ public class DebugUI : MonoBehaviour
             return;
         }
 
-        string text = string.IsNullOrEmpty(debugText.text) ? message : debugText.text + "\n" + message;
-
-        string[] lines = text.Split('\n');
-        if (lines.Length > MAX_LINES)
-        {
-            text = string.Join("\n", lines, lines.Length - MAX_LINES, MAX_LINES);
-        }
-
-        debugText.text = text;
+        debugText.text = string.IsNullOrEmpty(debugText.text) ? message : debugText.text + "\n" + message;
     }
 
     /// <summary>

@@ -7,18 +7,18 @@ using System;
 [Serializable]
 public class FlockingModifiers
 {
-    const float BaseGravityForce = 1.0f;
+    const float BASE_GRAVITY_FORCE = 1.0f;
 
     /// <summary>
     /// Multiplies FlockingParameters.gravity; 1 leaves gravity as configured.
     /// </summary>
-    public float gravityForce = BaseGravityForce;
+    public float gravityForce = BASE_GRAVITY_FORCE;
 
     /// <summary>
     /// Resets every modifier to its neutral value.
     /// </summary>
     public void Clear()
     {
-        gravityForce = BaseGravityForce;
+        gravityForce = BASE_GRAVITY_FORCE;
     }
 }

@@ -844,9 +844,9 @@ public class GameFlowManager : MonoBehaviour {
 			thing.isFlipped = !thing.isFlipped;
 		}
 
-		// With suppressPopup, or while a room tutorial shows, the thing is still added to the altar,
-		// but no popup appears and the state does not change.
-		if(suppressPopup || (state == GameFlowState.Room && roomState == RoomState.Tutorial)) {
+		// With suppressPopup, the thing is still added to the altar, but no popup appears and the
+		// state does not change.
+		if(suppressPopup) {
 			return true;
 		}
 

@@ -37,11 +37,6 @@ public class ImagePulse : MonoBehaviour
 
     void Update()
     {
-        if (FindGraphic() == null)
-        {
-            return;
-        }
-
         float deltaTime = Time.deltaTime;
 
         switch (state)
@@ -81,9 +76,7 @@ public class ImagePulse : MonoBehaviour
     /// </summary>
     public void PulseColor(Color color, float pulseTime, float fadeTime)
     {
-        Graphic target = FindGraphic();
-
-        startColor = target != null ? target.color : baseColor;
+        startColor = FindGraphic().color;
         pulseColor = color;
         this.pulseTime = pulseTime;
         this.fadeTime = fadeTime;

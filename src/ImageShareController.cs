@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Owns the share button that mini-games (Altar, Moon, Tarot) and shareable tutorials show. The
@@ -52,7 +51,6 @@ public class ImageShareController : MonoBehaviour
 
     private string shareTitle = string.Empty;
     private string shareDescription = string.Empty;
-    private ImageShare shareType = ImageShare.Altar;
 
     #endregion
 
@@ -65,17 +63,8 @@ public class ImageShareController : MonoBehaviour
             instance = this;
         }
 
-        if (shareButton != null)
-        {
-            Button button = shareButton.GetComponent<Button>();
-            if (button != null)
-            {
-                button.onClick.AddListener(OnShareButtonClick);
-            }
-
-            // The button starts hidden until something is there to share.
-            shareButton.SetActive(isShown);
-        }
+        // The button starts hidden until something is there to share.
+        shareButton.SetActive(isShown);
     }
 
     #endregion
@@ -87,9 +76,8 @@ public class ImageShareController : MonoBehaviour
     /// </summary>
     public void ShowButton(string title, string description, ImageShare type)
     {
-        shareTitle = title ?? string.Empty;
-        shareDescription = description ?? string.Empty;
-        shareType = type;
+        shareTitle = title;
+        shareDescription = description;
 
         ShowButton();
     }
@@ -100,27 +88,17 @@ public class ImageShareController : MonoBehaviour
     public void ShowButton()
     {
         isShown = true;
-
-        if (shareButton != null)
-        {
-            shareButton.SetActive(true);
-        }
+        shareButton.SetActive(true);
     }
 
     public void HideButton()
     {
         isShown = false;
-
-        if (shareButton != null)
-        {
-            shareButton.SetActive(false);
-        }
+        shareButton.SetActive(false);
     }
 
-    private void OnShareButtonClick()
+    public void OnShareButtonClick()
     {
-        DebugUI.Log("ImageShareController: sharing " + shareType + " \"" + shareTitle + "\"");
-
         // TakeScreenshot hides the button for the capture and shows it again afterwards.
         GameFlowManager.Instance.TakeScreenshot(shareTitle, shareDescription, shareButton);
     }

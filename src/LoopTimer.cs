@@ -14,10 +14,6 @@ public class LoopTimer
     private float elapsed = 0.0f;
     private float period = 0.0f;
 
-    public LoopTimer()
-    {
-    }
-
     /// <summary>
     /// The phase of the current loop, from 0 at its start toward 1 at its end.
     /// </summary>
@@ -42,38 +38,17 @@ public class LoopTimer
             period = ChoosePeriod(minPeriod, maxPeriod);
         }
 
-        // A zero period cannot loop; the phase then stays at 0.
-        if (period <= 0.0f)
-        {
-            elapsed = 0.0f;
-            return;
-        }
-
         elapsed += dt;
 
         while (elapsed >= period)
         {
             elapsed -= period;
             period = ChoosePeriod(minPeriod, maxPeriod);
-
-            if (period <= 0.0f)
-            {
-                elapsed = 0.0f;
-                return;
-            }
-        }
-
-        if (elapsed < 0.0f)
-        {
-            elapsed = 0.0f;
         }
     }
 
     private static float ChoosePeriod(float minPeriod, float maxPeriod)
     {
-        float low = Mathf.Min(minPeriod, maxPeriod);
-        float high = Mathf.Max(minPeriod, maxPeriod);
-
-        return UnityEngine.Random.Range(low, high);
+        return UnityEngine.Random.Range(minPeriod, maxPeriod);
     }
 }

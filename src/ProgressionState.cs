@@ -276,8 +276,8 @@ public class ProgressionState
             return;
         }
 
-        // The altar object unlocks only once; if already active nothing is recorded or queued. Its own
-        // flag is read, since the room is hidden while a mini-game runs.
+        // The altar object unlocks only once; if already active nothing is recorded or queued. Its
+        // own flag is read, since the room is hidden while a mini-game runs.
         if (alarProgressionDef.altarObject.activeSelf)
         {
             return;
@@ -498,8 +498,8 @@ public class ProgressionState
 
         var currentMood = GameState.Instance.state.CalculateCurrentMoodLevel();
 
-        // Mess shows on a new day unless the mood level is VeryGoodMood; it is hidden again only when the
-        // altar thing is found.
+        // Mess shows on a new day unless the mood level is VeryGoodMood; it is hidden again only when
+        // the altar thing is found.
         if (currentMood != SelfCareState.MoodLevel.VeryGoodMood)
         {
             foreach (var progressionDef in progressDef.objectMessProgression)

@@ -155,20 +155,6 @@ public static class SelfCareAnalytics
 
     private static void Send(string eventName, Dictionary<string, object> data)
     {
-        // Null values (e.g. an unset name) are sent as empty text.
-        List<string> nullKeys = new List<string>();
-        foreach (KeyValuePair<string, object> entry in data)
-        {
-            if (entry.Value == null)
-            {
-                nullKeys.Add(entry.Key);
-            }
-        }
-        foreach (string key in nullKeys)
-        {
-            data[key] = string.Empty;
-        }
-
         UnityEngine.Analytics.Analytics.CustomEvent(eventName, data);
     }
 

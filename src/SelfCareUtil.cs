@@ -16,9 +16,6 @@ public static class SelfCareUtil
     // Saved times are whole seconds since the Unix epoch, in UTC. 0 is 1970-01-01, so a time
     // that was never set reads as long ago.
     private static readonly DateTime UNIX_EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-    // The range DateTime can hold, 0001-01-01 to 9999-12-31, in the same seconds.
-    private const long MIN_UTC_SECONDS = -62135596800L;
-    private const long MAX_UTC_SECONDS = 253402300799L;
 
     /// <summary>
     /// The current time as whole UTC seconds since 1970, the unit of every saved *Utc field.
@@ -29,22 +26,11 @@ public static class SelfCareUtil
     }
 
     /// <summary>
-    /// The inverse of UtcTimeNow, as a UTC DateTime. 0 gives 1970-01-01; values beyond what
-    /// DateTime can hold are clamped.
+    /// The inverse of UtcTimeNow, as a UTC DateTime. 0 gives 1970-01-01.
     /// </summary>
     public static DateTime ToUtcDate(long utcSeconds)
     {
-        long seconds = utcSeconds;
-        if (seconds < MIN_UTC_SECONDS)
-        {
-            seconds = MIN_UTC_SECONDS;
-        }
-        else if (seconds > MAX_UTC_SECONDS)
-        {
-            seconds = MAX_UTC_SECONDS;
-        }
-
-        return UNIX_EPOCH.AddSeconds(seconds);
+        return UNIX_EPOCH.AddSeconds(utcSeconds);
     }
 
     /// <summary>
@@ -241,23 +227,18 @@ public static class SelfCareUtil
     /// </summary>
     public static string ChooseText(MoodText moodText)
     {
-        if (moodText == null)
-        {
-            return string.Empty;
-        }
-
         SelfCareState.MoodLevel moodLevel = GameState.Instance.state.CalculateCurrentMoodLevel();
 
         return ChooseText(moodText.GetText(moodLevel));
     }
 
     /// <summary>
-    /// A random line of the list; string.Empty (never null) for a null or empty list, because
-    /// callers compare the result with string.Empty.
+    /// A random line of the list; string.Empty (never null) for an empty list, because callers
+    /// compare the result with string.Empty.
     /// </summary>
     public static string ChooseText(List<string> textList)
     {
-        if (textList == null || textList.Count == 0)
+        if (textList.Count == 0)
         {
             return string.Empty;
         }
@@ -315,11 +296,6 @@ public static class SelfCareUtil
     /// </summary>
     public static void ShuffleList<T>(List<T> list)
     {
-        if (list == null)
-        {
-            return;
-        }
-
         for (int i = list.Count - 1; i > 0; i--)
         {
             int j = UnityEngine.Random.Range(0, i + 1);
@@ -333,14 +309,8 @@ public static class SelfCareUtil
 
     #region Touch
 
-    // The last mouse sample, used to give the mouse a per-frame delta like Touch.deltaPosition.
-    private static float mouseSampleTime = -1.0f;
-    private static Vector2 mouseSamplePosition = Vector2.zero;
-    private static Vector2 mouseSampleDelta = Vector2.zero;
-    private static bool mouseSampleHeld = false;
-
     /// <summary>
-    /// True while a finger (the first touch) or the left mouse button is down. With
+    /// True while a finger (the first touch) is down. With
     /// includePressFrame false, the frame of the press itself does not count yet, so the first
     /// frame that counts already has a movement delta for CalcTouchVelocity.
     /// </summary>
@@ -361,9 +331,8 @@ public static class SelfCareUtil
     }
 
     /// <summary>
-    /// The screen position of the first touch (or the mouse when there is no touch), whether it
-    /// began this frame (pressed) and whether it is down now (held). held is also true on the
-    /// frame pressed is.
+    /// The screen position of the first touch, whether it began this frame (pressed) and whether
+    /// it is down now (held). held is also true on the frame pressed is; with no touch, neither.
     /// </summary>
     public static SelfCareTouchInfo GetTouchInfo()
     {
@@ -375,12 +344,6 @@ public static class SelfCareUtil
             touchInfo.pos = touch.position;
             touchInfo.pressed = touch.phase == TouchPhase.Began;
             touchInfo.held = touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled;
-        }
-        else
-        {
-            touchInfo.pos = Input.mousePosition;
-            touchInfo.pressed = Input.GetMouseButtonDown(0);
-            touchInfo.held = Input.GetMouseButton(0) || touchInfo.pressed;
         }
 
         return touchInfo;
@@ -405,22 +368,17 @@ public static class SelfCareUtil
 
     /// <summary>
     /// The touch's movement in screen pixels per second over the last frame; zero on the frame of
-    /// a press and while time stands still.
+    /// a press, with no touch and while time stands still.
     /// </summary>
     public static Vector2 CalcTouchVelocity()
     {
         float deltaTime = Time.deltaTime;
-        if (deltaTime <= 0.0f)
+        if (deltaTime <= 0.0f || Input.touchCount == 0)
         {
             return Vector2.zero;
         }
 
-        if (Input.touchCount > 0)
-        {
-            return Input.GetTouch(0).deltaPosition / deltaTime;
-        }
-
-        return SampleMouseDelta() / deltaTime;
+        return Input.GetTouch(0).deltaPosition / deltaTime;
     }
 
     /// <summary>
@@ -436,7 +394,7 @@ public static class SelfCareUtil
             return worldPosition;
         }
 
-        return obj != null ? obj.transform.position : Vector3.zero;
+        return obj.transform.position;
     }
 
     /// <summary>
@@ -445,62 +403,18 @@ public static class SelfCareUtil
     /// </summary>
     private static bool TryScreenToWorldOnObjectPlane(Vector2 screenPos, GameObject obj, out Vector3 worldPosition)
     {
-        worldPosition = Vector3.zero;
-
-        if (obj == null)
-        {
-            return false;
-        }
-
         RectTransform rectTransform = obj.transform as RectTransform;
         if (rectTransform == null)
         {
             rectTransform = obj.transform.GetComponentInParent<RectTransform>();
         }
-        if (rectTransform == null)
-        {
-            return false;
-        }
 
         return RectTransformUtility.ScreenPointToWorldPointInRectangle(rectTransform, screenPos, Camera.main, out worldPosition);
-    }
-
-    /// <summary>
-    /// The mouse movement since the previous frame, sampled once per frame (repeated calls in one
-    /// frame return the same delta). A new press, a released button or a gap since the last
-    /// sample gives zero.
-    /// </summary>
-    private static Vector2 SampleMouseDelta()
-    {
-        float now = Time.time;
-        if (now == mouseSampleTime)
-        {
-            return mouseSampleDelta;
-        }
-
-        Vector2 position = Input.mousePosition;
-        bool held = Input.GetMouseButton(0);
-        bool sampledLastFrame = mouseSampleTime >= 0.0f && (now - mouseSampleTime) <= (Time.deltaTime * 1.5f);
-        bool continuing = held && mouseSampleHeld && sampledLastFrame && !Input.GetMouseButtonDown(0);
-
-        mouseSampleDelta = continuing ? position - mouseSamplePosition : Vector2.zero;
-        mouseSamplePosition = position;
-        mouseSampleHeld = held;
-        mouseSampleTime = now;
-
-        return mouseSampleDelta;
     }
 
     #endregion
 
     #region Fades
-
-    // The newest fade of each canvas group; an older fade of the same group stops when a newer
-    // one starts, so two fades never fight over one alpha.
-    private static readonly Dictionary<CanvasGroup, int> canvasFadeIds = new Dictionary<CanvasGroup, int>();
-    private static int lastCanvasFadeId = 0;
-    // Groups whose blocksRaycasts a fade to 0 turned off; the next fade-in turns it back on.
-    private static readonly HashSet<CanvasGroup> canvasesHiddenByFade = new HashSet<CanvasGroup>();
 
     /// <summary>
     /// Fades the group's alpha from 'from' to 'to' over duration seconds; pass it to
@@ -519,7 +433,6 @@ public static class SelfCareUtil
 
     /// <summary>
     /// FadeCanvas for several groups at once; the coroutine ends when they all have finished.
-    /// Null entries are skipped.
     /// </summary>
     public static IEnumerator FadeCanvases(List<CanvasGroup> canvasGroups, float from, float to, float duration)
     {
@@ -532,22 +445,12 @@ public static class SelfCareUtil
     /// </summary>
     public static IEnumerator FadeAudio(AudioSource audioSource, float duration)
     {
-        if (audioSource == null)
-        {
-            yield break;
-        }
-
         float startVolume = audioSource.volume;
         float elapsed = 0.0f;
 
         while (elapsed < duration)
         {
             yield return null;
-
-            if (audioSource == null)
-            {
-                yield break;
-            }
 
             elapsed += Time.deltaTime;
             audioSource.volume = Mathf.Lerp(startVolume, 0.0f, elapsed / duration);
@@ -558,11 +461,11 @@ public static class SelfCareUtil
     }
 
     /// <summary>
-    /// Stops the coroutine on its owner; does nothing when either is null.
+    /// Stops the coroutine on its owner; does nothing when it is null (none was started).
     /// </summary>
     public static void TryStopCoroutine(MonoBehaviour owner, Coroutine coroutine)
     {
-        if (owner == null || coroutine == null)
+        if (coroutine == null)
         {
             return;
         }
@@ -572,26 +475,12 @@ public static class SelfCareUtil
 
     private static IEnumerator FadeCanvasGroups(List<CanvasGroup> canvasGroups, float from, float to, float duration, bool deactivateAtEnd)
     {
-        if (canvasGroups == null)
-        {
-            yield break;
-        }
-
         // A copy, because owners may clear their lists while the fade runs.
-        List<CanvasGroup> groups = new List<CanvasGroup>();
-        List<int> fadeIds = new List<int>();
+        List<CanvasGroup> groups = new List<CanvasGroup>(canvasGroups);
 
-        foreach (CanvasGroup canvasGroup in canvasGroups)
+        foreach (CanvasGroup canvasGroup in groups)
         {
-            if (canvasGroup == null)
-            {
-                continue;
-            }
-
-            groups.Add(canvasGroup);
-            fadeIds.Add(ClaimCanvasFade(canvasGroup));
-
-            if (to > 0.0f && canvasesHiddenByFade.Remove(canvasGroup))
+            if (to > 0.0f)
             {
                 canvasGroup.blocksRaycasts = true;
             }
@@ -607,38 +496,19 @@ public static class SelfCareUtil
             elapsed += Time.deltaTime;
             float alpha = Mathf.Lerp(from, to, elapsed / duration);
 
-            bool anyLeft = false;
-            for (int i = 0; i < groups.Count; i++)
+            foreach (CanvasGroup canvasGroup in groups)
             {
-                if (OwnsCanvasFade(groups[i], fadeIds[i]))
-                {
-                    groups[i].alpha = alpha;
-                    anyLeft = true;
-                }
-            }
-
-            // Every group was destroyed or taken over by a newer fade.
-            if (!anyLeft)
-            {
-                yield break;
+                canvasGroup.alpha = alpha;
             }
         }
 
-        for (int i = 0; i < groups.Count; i++)
+        foreach (CanvasGroup canvasGroup in groups)
         {
-            CanvasGroup canvasGroup = groups[i];
-            if (!OwnsCanvasFade(canvasGroup, fadeIds[i]))
-            {
-                continue;
-            }
-
-            canvasFadeIds.Remove(canvasGroup);
             canvasGroup.alpha = to;
 
-            if (to <= 0.0f && canvasGroup.blocksRaycasts)
+            if (to <= 0.0f)
             {
                 canvasGroup.blocksRaycasts = false;
-                canvasesHiddenByFade.Add(canvasGroup);
             }
 
             if (deactivateAtEnd)
@@ -646,25 +516,6 @@ public static class SelfCareUtil
                 canvasGroup.gameObject.SetActive(false);
             }
         }
-    }
-
-    private static int ClaimCanvasFade(CanvasGroup canvasGroup)
-    {
-        lastCanvasFadeId++;
-        canvasFadeIds[canvasGroup] = lastCanvasFadeId;
-
-        return lastCanvasFadeId;
-    }
-
-    private static bool OwnsCanvasFade(CanvasGroup canvasGroup, int fadeId)
-    {
-        if (canvasGroup == null)
-        {
-            return false;
-        }
-
-        int currentId;
-        return canvasFadeIds.TryGetValue(canvasGroup, out currentId) && currentId == fadeId;
     }
 
     #endregion

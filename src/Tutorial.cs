@@ -40,7 +40,7 @@ public class TutorialUtil
 
         switch (condition)
         {
-            // The smudge condition fails without a mini-game and otherwise follows that game's
+            // OnlyIfMiniGameTutorialNeeded fails without a mini-game and otherwise follows that game's
             // _tutorialNeeded flag.
             case TutorialCondition.OnlyIfMiniGameTutorialNeeded:
                 if (scmg == null)
