@@ -117,7 +117,6 @@ namespace UnityEngine
     {
         [SerializeField] internal Material m_Material;
         public Material material { get { return m_Material; } set { m_Material = value; } }
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
     }
 
     public class AudioClip : Object
@@ -134,7 +133,6 @@ namespace UnityEngine
         [SerializeField] internal float m_Volume = 1f;
         [SerializeField] internal float m_Pitch = 1f;
         public bool loop;
-        public bool mute;
         float playedFor;
         bool playing;
 
@@ -171,10 +169,8 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-        public void SetTrigger(string name) { parameters[name] = true; }
         public void Play(string stateName) { currentState = stateName; }
         public void Play(string stateName, int layer) { currentState = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }

@@ -5,15 +5,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
         public const float PixelsPerUnit = 100f;
         public int sortingOrder;
-        public bool overrideSorting;
         public float referencePixelsPerUnit = PixelsPerUnit;
-        public RenderMode renderMode = RenderMode.ScreenSpaceCamera;
         public Camera worldCamera;
 
         public static void ForceUpdateCanvases() { }
@@ -43,7 +39,6 @@ namespace UnityEngine
         public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
     }
 
     public class CanvasRenderer : Component

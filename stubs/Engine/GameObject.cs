@@ -36,7 +36,6 @@ namespace UnityEngine
         public bool activeSelf { get { return activeSelfField; } }
         public bool activeInHierarchy { get { return !destroyed && activeSelfField && (transformField.parentField == null || transformField.parentField.gameObject.activeInHierarchy); } }
         public string tag { get; set; }
-        public int layer { get; set; }
 
         public void SetActive(bool value)
         {

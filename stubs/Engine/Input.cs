@@ -10,11 +10,9 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -23,14 +21,12 @@ namespace UnityEngine
         static bool touching;
         static bool touchVisible;
         static Touch touch;
-        static bool mouseDown, mouseUp;
+        static bool mouseDown;
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Vector3 acceleration { get; set; }
         public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get { return touchVisible ? 1 : 0; } }
-        public static bool touchSupported { get { return true; } }
 
         public static Touch GetTouch(int index)
         {
@@ -39,16 +35,14 @@ namespace UnityEngine
         }
         public static bool GetMouseButton(int button) { return button == 0 && touching; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         /// <summary>The host: a finger goes down at, or moves to, a screen point.</summary>
         public static void SetTouch(Vector2 position)
         {
             if (!touching)
             {
-                touch = new Touch { position = position, phase = TouchPhase.Began, tapCount = 1 };
+                touch = new Touch { position = position, phase = TouchPhase.Began };
                 mouseDown = true;
             }
             else
@@ -67,7 +61,6 @@ namespace UnityEngine
         {
             if (!touching) return;
             touching = false;
-            mouseUp = true;
             touch.deltaPosition = Vector2.zero;
             touch.phase = TouchPhase.Ended;
         }
@@ -75,14 +68,13 @@ namespace UnityEngine
         /// <summary>The host: a key is held down or let go.</summary>
         public static void SetKey(KeyCode key, bool held)
         {
-            if (held && keys.Add(key)) keysDown.Add(key);
+            if (held) keys.Add(key);
             if (!held) keys.Remove(key);
         }
 
         internal static void EndFrame()
         {
-            mouseDown = mouseUp = false;
-            keysDown.Clear();
+            mouseDown = false;
             if (!touching) touchVisible = false;
             else if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
             {
@@ -93,9 +85,8 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            touching = touchVisible = mouseDown = mouseUp = false;
+            touching = touchVisible = mouseDown = false;
             keys.Clear();
-            keysDown.Clear();
         }
     }
 }

@@ -49,7 +49,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
         [Obsolete("use Destroy")]
         public static void DestroyObject(Object obj) { Engine.ScheduleDestroy(obj, 0f); }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public abstract class Collider2D : Behaviour
     {
-        public bool isTrigger = true;
-
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 
         /// <summary>The shape's outline in world space.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics): CustomEvent records each event here and sends nothing;
+// Stand-in for Unity Analytics (UnityEngine.Analytics): CustomEvent sends nothing;
 // DataPrivacy answers the opt-out status and the opt-out page's address from analytics-settings.json, whose
 // address points at this machine.
 using System;
@@ -12,12 +12,8 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        /// <summary>Every event the game sent, oldest first.</summary>
-        public static readonly List<KeyValuePair<string, IDictionary<string, object>>> events = new List<KeyValuePair<string, IDictionary<string, object>>>();
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            events.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, eventData ?? new Dictionary<string, object>()));
             return AnalyticsResult.Ok;
         }
     }

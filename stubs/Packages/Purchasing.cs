@@ -45,7 +45,6 @@ namespace UnityEngine.Purchasing
     {
         public string localizedTitle { get; internal set; }
         public string localizedDescription { get; internal set; }
-        public string localizedPriceString { get; internal set; }
         public decimal localizedPrice { get; internal set; }
     }
 
@@ -140,7 +139,7 @@ namespace UnityEngine.Purchasing
                 {
                     definition = d,
                     availableToPurchase = listed,
-                    metadata = new ProductMetadata { localizedTitle = entry.title, localizedDescription = entry.description, localizedPriceString = entry.price, localizedPrice = price }
+                    metadata = new ProductMetadata { localizedTitle = entry.title, localizedDescription = entry.description, localizedPrice = price }
                 });
             }
         }

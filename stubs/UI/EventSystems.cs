@@ -67,21 +67,20 @@ namespace UnityEngine.EventSystems
             return hits.OrderByDescending(h => SortingOrder(h.Key)).ThenByDescending(h => h.Value).Select(h => h.Key).ToList();
         }
 
-        /// <summary>The sorting order of the canvas that draws the graphic (a nested canvas draws with its parent unless it overrides).</summary>
+        /// <summary>The sorting order of the canvas that draws the graphic (a nested canvas draws with its parent).</summary>
         public static int SortingOrder(Graphic g)
         {
             Canvas drawing = null;
             for (Transform t = g.transform; t != null; t = t.parent)
             {
                 Canvas c = t.GetComponent<Canvas>();
-                if (c != null && c.enabled) { drawing = c; if (c.overrideSorting) break; }
+                if (c != null && c.enabled) drawing = c;
             }
             return drawing != null ? drawing.sortingOrder : 0;
         }
 
         static bool ReceivesRaycasts(GameObject go, Vector2 screenPoint)
         {
-            bool groupsAllow = true;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 foreach (ICanvasRaycastFilter filter in t.GetComponents<ICanvasRaycastFilter>())
@@ -89,13 +88,8 @@ namespace UnityEngine.EventSystems
                     Behaviour b = filter as Behaviour;
                     if ((b == null || b.enabled) && !filter.IsRaycastLocationValid(screenPoint, null)) return false;
                 }
-                if (!groupsAllow) continue;
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && group.enabled)
-                {
-                    if (!group.blocksRaycasts) return false;
-                    if (group.ignoreParentGroups) groupsAllow = false;
-                }
+                if (group != null && group.enabled && !group.blocksRaycasts) return false;
             }
             return true;
         }

@@ -29,10 +29,6 @@ namespace UnityEngine.Events
     {
         [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-        public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
-        public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
-
         /// <summary>Wires the event as the Unity editor does: the target's public method, given the event's argument.</summary>
         public void AddPersistentListener(Object target, string methodName) { Add(target, methodName, false, 0, null, null, 0, false); }
         public void AddPersistentListener(Object target, string methodName, Object argument) { Add(target, methodName, true, 1, argument, null, 0, false); }
@@ -84,7 +80,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke()
@@ -100,7 +95,6 @@ namespace UnityEngine.Events
         [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke(T0 arg0)

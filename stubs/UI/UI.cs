@@ -27,7 +27,6 @@ namespace UnityEngine.UI
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
 
         public virtual void SetVerticesDirty() { }
-        public virtual void SetAllDirty() { }
 
         /// <summary>Tweens the CanvasRenderer's alpha; on an inactive object the end value is set at once, as in Unity.</summary>
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
@@ -78,11 +77,8 @@ namespace UnityEngine.UI
 
         [SerializeField] internal Sprite m_Sprite;
         public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_Sprite; } set { m_Sprite = value; } }
 
         /// <summary>The rect takes the sprite's size in pixels.</summary>
         public void SetNativeSize()
@@ -94,7 +90,6 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] internal string m_Text = "";
-        public int fontSize = 14;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
@@ -103,11 +98,8 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color disabledColor;
 
-        public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.white }; } }
+        public static ColorBlock defaultColorBlock { get { return new ColorBlock { normalColor = Color.white }; } }
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
@@ -120,7 +112,7 @@ namespace UnityEngine.UI
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
-        /// <summary>Its own flag and every CanvasGroup above it (up to one that ignores its parents).</summary>
+        /// <summary>Its own flag and every CanvasGroup above it.</summary>
         public virtual bool IsInteractable()
         {
             if (!m_Interactable) return false;
@@ -129,7 +121,6 @@ namespace UnityEngine.UI
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
                 if (group == null || !group.enabled) continue;
                 if (!group.interactable) return false;
-                if (group.ignoreParentGroups) break;
             }
             return true;
         }
@@ -159,7 +150,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
 
         internal void NotifyToggleOn(Toggle toggle)
@@ -167,8 +157,6 @@ namespace UnityEngine.UI
             foreach (Toggle other in toggles.ToArray())
                 if (other != toggle) other.isOn = false;
         }
-
-        public bool AnyTogglesOn() { return toggles.Exists(t => t.isOn); }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
@@ -195,14 +183,14 @@ namespace UnityEngine.UI
 
         void Awake() { group = m_Group; }
 
-        /// <summary>A toggle in a group without switch-off stays on when it is the group's one on toggle.</summary>
+        /// <summary>A toggle in a group stays on when it is the group's one on toggle.</summary>
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
                 if (m_IsOn == value) return;
-                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.toggles.Exists(t => t != this && t.m_IsOn) && m_Group.toggles.Contains(this))
+                if (!value && m_Group != null && !m_Group.toggles.Exists(t => t != this && t.m_IsOn) && m_Group.toggles.Contains(this))
                     return;
                 m_IsOn = value;
                 if (value && m_Group != null) m_Group.NotifyToggleOn(this);
@@ -224,13 +212,11 @@ namespace UnityEngine.UI
 
         [SerializeField] internal float m_MinValue;
         [SerializeField] internal float m_MaxValue = 1f;
-        [SerializeField] internal bool m_WholeNumbers;
         [SerializeField] internal float m_Value;
         [SerializeField] internal SliderEvent m_OnValueChanged = new SliderEvent();
 
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; } }
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public virtual float value
@@ -239,7 +225,6 @@ namespace UnityEngine.UI
             set
             {
                 float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                if (m_WholeNumbers) v = Mathf.RoundToInt(v);
                 if (v == m_Value) return;
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
@@ -279,11 +264,6 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(v);
             }
         }
-
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; }
-        public void AddOptions(List<string> texts) { foreach (string t in texts) m_Options.Add(new OptionData(t)); }
-        public void AddOptions(List<OptionData> items) { m_Options.AddRange(items); }
-        public void RefreshShownValue() { }
     }
 
     public class InputField : Selectable
@@ -297,7 +277,6 @@ namespace UnityEngine.UI
         [SerializeField] internal string m_Text = "";
         [SerializeField] internal OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] internal SubmitEvent m_OnEndEdit = new SubmitEvent();
-        public int characterLimit;
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
@@ -308,7 +287,6 @@ namespace UnityEngine.UI
             set
             {
                 string v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
                 m_OnValueChanged.Invoke(v);
@@ -319,9 +297,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content;
-        public RectTransform viewport;
-        public bool horizontal = true;
-        public bool vertical = true;
     }
 
     [Serializable]
@@ -345,6 +320,5 @@ namespace UnityEngine.UI
     {
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing = Vector2.zero;
-        public int constraintCount = 2;
     }
 }
