@@ -1,7 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing, the IStoreListener API). The store answers unpaid: a purchase
-// ends in OnPurchaseFailed, never in ProcessPurchase, and a restore restores nothing and reports done. Only a
-// test's own call (StoreStandIn.AnswerPaid) makes it answer paid. Titles, descriptions and prices come from
-// the files of store-catalogue/, as a real store holds them; a product missing from it is not available to purchase.
+// ends in OnPurchaseFailed, never in ProcessPurchase, and a restore hands back only what a test's paid purchase
+// left owned, then reports done. Only a test's own call (StoreStandIn.AnswerPaid) makes it answer paid. Titles,
+// descriptions and prices come from the files of store-catalogue/, as a real store holds them; a product missing
+// from it is not available to purchase.
 using System;
 using System.Collections;
 using System.Collections.Generic;
