@@ -47,6 +47,14 @@ public class SaveTests
     }
 
     [Fact]
+    public void ASaveOfAnOlderVersionIsRefused()
+    {
+        GameState state = new GameState();
+        state.ver = state.GetCurrentVersion() - 1;
+        Assert.False(state.IsDataValid());
+    }
+
+    [Fact]
     public void PauseSavesAndResumeGreets()
     {
         using (Play play = new Play())
