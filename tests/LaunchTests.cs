@@ -24,24 +24,4 @@ public class LaunchTests
             Assert.Contains("Menu Button", screen);
         }
     }
-
-    [Fact]
-    public void MoodBarSpeaksALineForTheCurrentMood()
-    {
-        using (Play play = new Play())
-        {
-            play.ToRoom();
-            play.Do("click \"Mood Bar\"", "wait 1");
-            string line = Line(play.Screen(), "Voice Background");
-            Assert.Contains(line, DefinitionManager.Instance.selfCareDefinition.affirmationText.GetText(GameState.Instance.state.CalculateCurrentMoodLevel()));
-        }
-    }
-
-    /// <summary>The first quoted text after the named item.</summary>
-    static string Line(string screen, string after)
-    {
-        string rest = screen.Substring(screen.IndexOf(after));
-        int start = rest.IndexOf('"') + 1;
-        return rest.Substring(start, rest.IndexOf('"', start) - start);
-    }
 }

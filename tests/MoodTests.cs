@@ -35,10 +35,13 @@ public class MoodTests
             play.ToRoom();
             play.Edit(state => state.progressionState.lastCalendarTimeUtc = SelfCareUtil.UtcTimeNow());
             Assert.False(GameState.Instance.progressionState.calendarState.day1);
+            Assert.DoesNotContain("Moon Button", play.Screen());
 
             play.Edit(state => state.progressionState.lastCalendarTimeUtc = SelfCareUtil.UtcTimeNow() - 24 * 3600);
             Assert.True(GameState.Instance.progressionState.calendarState.day1);
             Assert.Contains("Moon Button", play.Screen());
+            play.Do("wait 4", "click \"Tutorial Background\"");
+            play.WaitFor("The window shows the moon tonight.");
         }
     }
 

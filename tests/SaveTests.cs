@@ -68,19 +68,6 @@ public class SaveTests
     }
 
     [Fact]
-    public void ADayLaterTheCalendarObjectIsUnlockedAndIntroduced()
-    {
-        using (Play play = new Play())
-        {
-            play.ToRoom();
-            Assert.DoesNotContain("Moon Button", play.Screen());
-            play.Do("click \"Debug Button\"", "click DEBUG_ADD_DAY", "click \"Close Debug\"");
-            play.WaitFor("The window shows the moon tonight.");
-            Assert.Contains("Moon Button", play.Screen());
-        }
-    }
-
-    [Fact]
     public void AStoryFinishedDuringItsTutorialSpeaksAfterIt()
     {
         using (Play play = new Play())
