@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -72,7 +71,7 @@ public class AltarTests
             // A second finger's tap: the dragged thing's own button is off while it is dragged.
             game.OnClickThing(thing);
             play.Do("wait 1", "click \"Remove Button\"");
-            Assert.Null((object)typeof(AltarGame).GetField("activeThing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game));
+            Assert.Null(game.GetActiveThing());
         }
     }
 }

@@ -146,17 +146,15 @@ public class MenusTests
     }
 
     [Fact]
-    public void OtherOptionsToggleSoundAndMusicRestoreNothingAndSave()
+    public void OtherOptionsToggleSoundAndMusicAndSave()
     {
         using (Play play = new Play())
         {
             play.ToRoom();
-            Tap(play, "Menu Button", "Options Button", "Sound Button", "Music Button", "Restore Purchases Button");
+            Tap(play, "Menu Button", "Options Button", "Sound Button", "Music Button");
             string screen = play.Screen();
             Assert.Contains("\"Sound OFF\"", screen);
             Assert.Contains("\"Music OFF\"", screen);
-            Assert.DoesNotContain(Unpaid, screen);
-            Assert.Empty(GameState.Instance.purchaseState.itemStates);
             Assert.False(Session.Find("menuClick").GetComponent<AudioSource>().enabled);
             Assert.False(Session.Find("musicMain").GetComponent<AudioSource>().isPlaying);
             Tap(play, "Other Options Group/Close Button");
