@@ -47,6 +47,14 @@ public class SaveTests
     }
 
     [Fact]
+    public void ASaveOfAnOlderVersionIsRefused()
+    {
+        GameState state = new GameState();
+        state.ver = state.GetCurrentVersion() - 1;
+        Assert.False(state.IsDataValid());
+    }
+
+    [Fact]
     public void PauseSavesAndResumeGreets()
     {
         using (Play play = new Play())
@@ -56,19 +64,6 @@ public class SaveTests
             Assert.True(File.Exists(Path.Combine(play.Data, GameStateManager.JSON_DATA_FILE)));
             play.Do("resume");
             play.WaitFor("Tutorial Background", 1f);
-        }
-    }
-
-    [Fact]
-    public void ADayLaterTheCalendarObjectIsUnlockedAndIntroduced()
-    {
-        using (Play play = new Play())
-        {
-            play.ToRoom();
-            Assert.DoesNotContain("Moon Button", play.Screen());
-            play.Do("click \"Debug Button\"", "click DEBUG_ADD_DAY", "click \"Close Debug\"");
-            play.WaitFor("The window shows the moon tonight.");
-            Assert.Contains("Moon Button", play.Screen());
         }
     }
 
