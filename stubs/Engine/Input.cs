@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input: the state of one finger (as a touch and as mouse button 0), held keys and the
-// accelerometer, set by the host from typed commands. Began and Ended last one frame, as on a device.
+// Stand-in for UnityEngine.Input: the state of one finger (as a touch), held keys and the accelerometer,
+// set by the host from typed commands. Began and Ended last one frame, as on a device.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,11 +21,9 @@ namespace UnityEngine
         static bool touching;
         static bool touchVisible;
         static Touch touch;
-        static bool mouseDown;
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         public static Vector3 acceleration { get; set; }
-        public static Vector3 mousePosition { get; private set; }
         public static int touchCount { get { return touchVisible ? 1 : 0; } }
 
         public static Touch GetTouch(int index)
@@ -33,8 +31,6 @@ namespace UnityEngine
             if (index != 0 || !touchVisible) throw new System.ArgumentException("Index out of bounds.");
             return touch;
         }
-        public static bool GetMouseButton(int button) { return button == 0 && touching; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 
         /// <summary>The host: a finger goes down at, or moves to, a screen point.</summary>
@@ -43,7 +39,6 @@ namespace UnityEngine
             if (!touching)
             {
                 touch = new Touch { position = position, phase = TouchPhase.Began };
-                mouseDown = true;
             }
             else
             {
@@ -53,7 +48,6 @@ namespace UnityEngine
             }
             touch.deltaTime = Time.deltaTime;
             touching = touchVisible = true;
-            mousePosition = position;
         }
 
         /// <summary>The host: the finger is lifted; the touch shows as Ended for one frame.</summary>
@@ -74,7 +68,6 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            mouseDown = false;
             if (!touching) touchVisible = false;
             else if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
             {
@@ -85,7 +78,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            touching = touchVisible = mouseDown = false;
+            touching = touchVisible = false;
             keys.Clear();
         }
     }
