@@ -170,8 +170,9 @@ public static partial class Scene
     }
 
     /// <summary>
-    /// The mood bar and the share button, drawn above the room, and the menu button on a canvas of
-    /// its own (the game hides the top-level canvas while the menu button stays, e.g. under nested menus).
+    /// The mood bar, drawn above the room, and the menu and share buttons each on a canvas of its own
+    /// (the game hides the top-level canvas while these stay, e.g. under nested menus). The share
+    /// button's canvas is one above the tutorial's, where a shareable tutorial raises the top-level one.
     /// </summary>
     static void TopLevelCanvas()
     {
@@ -202,7 +203,8 @@ public static partial class Scene
         Set(moodManager, "moodBar", bar.gameObject);
 
         ImageShareController shareController = Manager<ImageShareController>("Image Share Controller");
-        Button share = Button("Share Button", top.transform, 440, 860, shareController, "OnShareButtonClick", label: "Share");
+        GameObject shareCanvas = Root(Canvas("Share Button Canvas", 101, false));
+        Button share = Button("Share Button", shareCanvas.transform, 440, 860, shareController, "OnShareButtonClick", label: "Share");
         share.gameObject.SetActive(false);
         Set(shareController, "shareButton", share.gameObject);
     }
@@ -366,7 +368,7 @@ public static partial class Scene
         collection.selfCareObjects.AddRange(new[] { ButtonOf("Candle"), ButtonOf("Books") });
         collection.items.Add(new ProgressionDefinition.ObjectCollectionProgression.Item { ID = "Painting", selfCareObject = ButtonOf("Painting") });
         progression.objectCollectionProgression.Add(collection);
-        ProgressionDefinition.ObjectMessProgression mess = new ProgressionDefinition.ObjectMessProgression { ID = "Mess" };
+        ProgressionDefinition.ObjectMessProgression mess = new ProgressionDefinition.ObjectMessProgression { ID = "Mess", selfCareObject = ButtonOf("Clothes") };
         mess.items.Add(new ProgressionDefinition.ObjectMessProgression.Item { ID = "Clothes", selfCareObject = ButtonOf("Clothes") });
         progression.objectMessProgression.Add(mess);
     }

@@ -40,7 +40,7 @@ public static partial class Scene
         Button("Close Interaction Button", group.transform, 0, -700, interactionMenu, "CloseInteraction", label: "Close");
         flow.interactionMenuCanvas = interaction;
 
-        GameObject toggles = MenuCanvas("Toggle Options Canvas", 35, out group);
+        GameObject toggles = Page("Toggle Options Canvas", 35, out group);
         ToggleOptionsMenu toggleMenu = toggles.AddComponent<ToggleOptionsMenu>();
         Set(toggleMenu, "optionsMenuGroup", group);
         toggleMenu.title = Text("Toggle Title", group.transform, "", 0, 700);
@@ -58,7 +58,7 @@ public static partial class Scene
         Button("Close Button", group.transform, 0, -700, toggleMenu, "OnCloseButton", label: "Close");
         flow.toggleOptionsCanvas = toggles;
 
-        GameObject customization = MenuCanvas("Interaction Customization Options Canvas", 35, out group);
+        GameObject customization = Page("Interaction Customization Options Canvas", 35, out group);
         InteractionCustomizationOptionsMenu customizationMenu = customization.AddComponent<InteractionCustomizationOptionsMenu>();
         PageControls(customizationMenu, group, Boxes<InteractionCustomizationItemController>(group.transform));
         Button("Restore Button", group.transform, 0, -550, customizationMenu, "OnRestorePurchases", label: "Restore purchases");
@@ -108,7 +108,7 @@ public static partial class Scene
         return boxes;
     }
 
-    /// <summary>A main-menu page: a menu canvas whose backdrop keeps taps from the room behind it.</summary>
+    /// <summary>An options page: a menu canvas whose backdrop keeps taps from the room and the Menu Button behind it.</summary>
     static GameObject Page(string name, int sortingOrder, out CanvasGroup group)
     {
         GameObject canvas = MenuCanvas(name, sortingOrder, out group);

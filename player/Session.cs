@@ -32,6 +32,7 @@ public class Session
         Debug.errors.Clear();
         Application.persistentDataPath = dataFolder;
         UnityEngine.Random.fixedSeed = seed;
+        if (seed != null) UnityEngine.Random.InitState(seed.Value);
         Engine.sceneBuilder = name => Scene.Build();
         Scene.Build();
         Engine.Frame(FrameTime);

@@ -22,6 +22,7 @@ public class AltarTests
             Assert.NotEqual(from, new Vector2(Things()[0].x, Things()[0].y));
 
             play.Do("click \"Altar Thing(Clone)#1\"", "wait 1", "set \"Prompt Dropdown\" 1", "set \"Note Input\" \"A gift from my sister\"", "click \"Flip Button\"", "click \"Close Detail\"", "wait 1");
+            Assert.Contains("Share Button", play.Screen());
             play.Do("click \"Altar Thing(Clone)#1\"", "wait 1", "click \"Remove Button\"", "wait 1");
             Assert.False(Things()[1].onAltar);
             Assert.Equal(1, OnAltar());

@@ -15,7 +15,9 @@ public class CandleTests
             play.Do("click \"Menu Button\"", "wait 1", "click Glow", "wait 1");
             Assert.Contains("Golden Glow | ", play.Screen());
             play.Do("click \"Box 1\"", "wait 1", "click \"Buy Button\"", "wait 1", "click \"Interaction Customization Options Group/Close Button\"", "wait 1");
-            play.Do("click \"Menu Button\"", "wait 1", "click Duration", "wait 1", "click \"Toggle 1\"", "click \"Toggle Options Group/Close Button\"", "wait 1");
+            play.Do("click \"Menu Button\"", "wait 1", "click Duration", "wait 1");
+            Assert.Contains("Menu Button is covered", play.Do("click \"Menu Button\"", "wait 1"));
+            play.Do("click \"Toggle 1\"", "click \"Toggle Options Group/Close Button\"", "wait 1");
             Assert.Equal("2 Minutes", GameState.Instance.optionsState.options.Find(o => o.type == OptionsItemType.CandleDuration).option);
 
             float before = Mood;

@@ -45,6 +45,23 @@ public class ProgressionTests
     }
 
     [Fact]
+    public void TheFindThatUnlocksTheAltarClearsTheMess()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Edit(state => Play.SetMood(state, 79.5f));
+            play.Open("Journal", "DEBUG_ADD_DAY");
+            play.Do("click \"Close Journal\"", "wait 2");
+            play.Dismiss();
+            Assert.Contains("Altar Button", play.Screen());
+            Assert.False(GameState.Instance.progressionState.objectMessStates.Single().showMess);
+            play.Restart();
+            Assert.DoesNotContain("Clothes Button", play.Screen());
+        }
+    }
+
+    [Fact]
     public void ThingsFoundAfterARestartGetNewIDs()
     {
         using (Play play = new Play())

@@ -268,7 +268,8 @@ namespace UnityEngine
     /// <summary>Unity's Random: seedable, Range(int) excludes max, Range(float) includes both ends.</summary>
     public static class Random
     {
-        static System.Random rng = new System.Random(0);
+        // As in Unity, a seed that differs each launch.
+        static System.Random rng = new System.Random();
         /// <summary>Set by the host: when not null, InitState keeps this seed so that runs repeat.</summary>
         public static int? fixedSeed;
 
