@@ -304,22 +304,42 @@ public class Session
         foreach (Transform root in roots.OrderBy(t => t.GetComponent<Canvas>().sortingOrder))
         {
             StringBuilder lines = new StringBuilder();
-            Describe(root, 1, lines);
+            Describe(root, 1, false, lines);
             if (lines.Length == 0) continue;
             output.WriteLine("[" + root.name + "]");
             output.Write(lines.ToString());
         }
     }
 
-    static void Describe(Transform t, int depth, StringBuilder lines)
+    static void Describe(Transform t, int depth, bool insideItem, StringBuilder lines)
     {
         if (!t.gameObject.activeInHierarchy || Alpha(t) <= 0.01f) return;
-        string item = Item(t.gameObject);
-        if (item != null) lines.Append(new string(' ', depth * 2)).AppendLine(item);
-        foreach (Transform child in t) Describe(child, item != null ? depth + 1 : depth, lines);
+        string item = Item(t.gameObject, insideItem);
+        if (item != null) lines.Append(new string(' ', depth * 2)).Append(item).Append(Position(t.gameObject)).AppendLine(Lit(t.gameObject));
+        foreach (Transform child in t) Describe(child, item != null ? depth + 1 : depth, insideItem || item != null, lines);
     }
 
-    static string Item(GameObject go)
+    /// <summary>
+    /// " at X Y", the screen point of an object whose taps and drags the game's own scripts take
+    /// (a pointer handler, or a script on a raycast target that is not a control); else "".
+    /// </summary>
+    static string Position(GameObject go)
+    {
+        Graphic target = go.GetComponent<Graphic>();
+        bool control = go.GetComponent<Selectable>() != null;
+        if (target == null || !target.raycastTarget || !go.GetComponents<MonoBehaviour>()
+            .Any(c => c.GetType().Assembly == typeof(GameFlowManager).Assembly && (c is IEventSystemHandler || !control))) return "";
+        Vector2 p = ScreenPoint(go);
+        return string.Format(CultureInfo.InvariantCulture, " at {0:0} {1:0}", p.x, p.y);
+    }
+
+    /// <summary>" (lit)" when a glow image of the object (a child named "... Glow") shows.</summary>
+    static string Lit(GameObject go)
+    {
+        return go.GetComponentsInChildren<Image>().Any(i => i.name.Contains("Glow") && i.color.a * i.canvasRenderer.GetAlpha() * Alpha(i.transform) > 0.5f) ? " (lit)" : "";
+    }
+
+    static string Item(GameObject go, bool insideItem)
     {
         Selectable s = go.GetComponent<Selectable>();
         string off = s != null && !s.IsInteractable() ? " (off)" : "";
@@ -339,6 +359,6 @@ public class Session
         }
         Text text = go.GetComponent<Text>();
         if (text != null && text.text.Trim() != "" && text.color.a * text.canvasRenderer.GetAlpha() > 0.01f) return "\"" + text.text + "\"";
-        return null;
+        return !insideItem && Position(go) != "" ? "object " + go.name : null;
     }
 }
