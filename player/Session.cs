@@ -314,8 +314,10 @@ public class Session
     static void Describe(Transform t, int depth, bool insideItem, StringBuilder lines)
     {
         if (!t.gameObject.activeInHierarchy || Alpha(t) <= 0.01f) return;
-        string item = Item(t.gameObject, insideItem);
-        if (item != null) lines.Append(new string(' ', depth * 2)).Append(item).Append(Position(t.gameObject)).AppendLine(Lit(t.gameObject));
+        string item = Item(t.gameObject);
+        string at = Position(t.gameObject);
+        if (item == null && !insideItem && at != "") item = "object " + t.name;
+        if (item != null) lines.Append(new string(' ', depth * 2)).Append(item).Append(at).AppendLine(Lit(t.gameObject));
         foreach (Transform child in t) Describe(child, item != null ? depth + 1 : depth, insideItem || item != null, lines);
     }
 
@@ -339,7 +341,7 @@ public class Session
         return go.GetComponentsInChildren<Image>().Any(i => i.name.Contains("Glow") && i.color.a * i.canvasRenderer.GetAlpha() * Alpha(i.transform) > 0.5f) ? " (lit)" : "";
     }
 
-    static string Item(GameObject go, bool insideItem)
+    static string Item(GameObject go)
     {
         Selectable s = go.GetComponent<Selectable>();
         string off = s != null && !s.IsInteractable() ? " (off)" : "";
@@ -359,6 +361,6 @@ public class Session
         }
         Text text = go.GetComponent<Text>();
         if (text != null && text.text.Trim() != "" && text.color.a * text.canvasRenderer.GetAlpha() > 0.01f) return "\"" + text.text + "\"";
-        return !insideItem && Position(go) != "" ? "object " + go.name : null;
+        return null;
     }
 }
