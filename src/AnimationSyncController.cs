@@ -28,9 +28,17 @@ public class AnimationSyncController : MonoBehaviour
         // The restart is deferred to Update, so it runs one frame after enable.
         this.startAnim = true;
 
-        // Subscribes on every enable with no matching unsubscribe shown, so each re-enable adds
-        // another handler.
+        // Subscribes on every enable; OnDisable removes the handler again.
         HeartManager.Instance.OnHeartBeat += OnHeartBeat;
+    }
+
+    private void OnDisable()
+    {
+        // The heart manager may already be gone when the scene is torn down.
+        if (HeartManager.Instance != null)
+        {
+            HeartManager.Instance.OnHeartBeat -= OnHeartBeat;
+        }
     }
 
 	private void Update()

@@ -85,8 +85,8 @@ public class CustomizationState : SelfCareVersionedData
         string oldPurchasableID = state.GetPurchasableID();
         state.SetPurchasableID(purchasableID);
 
-        // This uses purchasableID as passed, not the lower-cased stored value.
-        PurchasableItemDefinition item = DefinitionManager.Instance.purchaseDefinition.purchasableItems.Find(x => (x.GetPurchasableID().GetHashCode() == purchasableID.GetHashCode()));
+        // Looks up the lower-cased stored value, as OnStart does.
+        PurchasableItemDefinition item = DefinitionManager.Instance.purchaseDefinition.purchasableItems.Find(x => (x.GetPurchasableID().GetHashCode() == state.GetPurchasableID().GetHashCode()));
         if (item != null)
         {
             for (int i = 0; i < item.actions.Count; i++)

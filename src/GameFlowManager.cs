@@ -210,9 +210,8 @@ public class GameFlowManager : MonoBehaviour {
 				bedroomPlayTimer += deltaTime;
 			}
 
-			// GetKey stays true on every frame the key is held. BackButtonIsEnabled keeps this
-			// from reopening a menu, because opening one leaves the Base substate.
-			if(Input.GetKey(KeyCode.Escape) && BackButtonIsEnabled())
+			// GetKeyDown is true only on the frame the key goes down, so a held key opens one menu.
+			if(Input.GetKeyDown(KeyCode.Escape) && BackButtonIsEnabled())
 				StartMainOrInteractionMenu();
 		}
     }
@@ -1701,7 +1700,9 @@ public class GameFlowManager : MonoBehaviour {
 
         yield return new WaitForEndOfFrame();
         // Only the file name is passed, while sharing uses the path under persistentDataPath.
-        // Sharing runs only on Android and iOS.
+        // Sharing runs only on Android and iOS. The last capture is removed first, so an old
+        // image is never shared.
+        System.IO.File.Delete(fileNameWithPath);
         ScreenCapture.CaptureScreenshot(fileName);
 
         if (instagramButton != null)
@@ -1711,6 +1712,10 @@ public class GameFlowManager : MonoBehaviour {
 
         if(Application.platform == RuntimePlatform.Android || 
 			 Application.platform == RuntimePlatform.IPhonePlayer) {
+			// The capture is written to the file later, so sharing waits until the file is there.
+			while(!System.IO.File.Exists(fileNameWithPath)) {
+				yield return null;
+			}
 			NativeShare.Share(title, text, fileNameWithPath, "image/*");
 		}
 	}

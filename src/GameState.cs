@@ -145,6 +145,7 @@ public class GameState : SelfCareVersionedData
             DebugUI.Log("GameState.hardReset");
 
             gameState = new GameState();
+            Instance = gameState;
             gameState.FirstInit();
         }
         else

@@ -15,6 +15,15 @@ public class HeartBeatSyncController : MonoBehaviour
         HeartManager.Instance.OnHeartBeat += OnHeartBeat;
     }
 
+    void OnDestroy()
+    {
+        // The heart manager may already be gone when the scene is torn down.
+        if (HeartManager.Instance != null)
+        {
+            HeartManager.Instance.OnHeartBeat -= OnHeartBeat;
+        }
+    }
+
     #endregion
 
     #region Settings

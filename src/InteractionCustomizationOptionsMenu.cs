@@ -51,6 +51,11 @@ public class InteractionCustomizationOptionsMenu : MonoBehaviour
         // the detail view.
         CustomizationStateHelper.OnCustomizationChange += new CustomizationStateHelper.CustomizationChangeEvent(OnCustomizationChange);
     }
+
+    void OnDestroy()
+    {
+        CustomizationStateHelper.OnCustomizationChange -= OnCustomizationChange;
+    }
 	
     void OnEnable()
     {
@@ -159,9 +164,9 @@ public class InteractionCustomizationOptionsMenu : MonoBehaviour
         items.Sort((PurchasableItem x, PurchasableItem y) =>
         {
             // default always goes first
-            if (x.def.purchaseType == PurchaseType.Default)
+            if (x.def.purchaseType == PurchaseType.Default && y.def.purchaseType != PurchaseType.Default)
                 return -1;
-            if (y.def.purchaseType == PurchaseType.Default)
+            if (y.def.purchaseType == PurchaseType.Default && x.def.purchaseType != PurchaseType.Default)
                 return 1;
 
             return x.def.sortOrder.CompareTo(y.def.sortOrder);

@@ -62,12 +62,13 @@ public class InteractionMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Drops every customization subscriber and hides all buttons before they are filled again with
-	/// SetCustomization.
+	/// Drops every customization and tutorial subscriber and hides all buttons before they are filled
+	/// again with SetCustomization.
 	/// </summary>
 	public void Clear()
 	{
 		OnInteractionCustomization = null;
+		OnInteractionTutorial = null;
 
 		for ( int i = 0; i < customizationButtons.Count; i ++ )
 		{

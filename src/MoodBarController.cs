@@ -93,6 +93,11 @@ public class MoodBarController : MonoBehaviour
         {
             spriteIndex = states.Count;
         }
+
+        // The same curve as the sprite, so the shape matches the drawn bar.
+        var temp = (float)spriteIndex;
+        temp = (4.0f * temp * temp) / (21.0f * 21.0f) + (13.0f * temp) / 21.0f;
+        spriteIndex = (int) temp;
         
         // The path is copied from the state's collider, so each state needs a collider with at
         // least one path.

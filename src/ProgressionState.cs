@@ -298,11 +298,10 @@ public class ProgressionState
 
         foreach (var progressionDef in definitionState.objectMessProgression)
         {
-            // Compares only whether each object reference is set, and returns from the whole
-            // method at the first mismatch, skipping later mess entries.
-            if ((bool)progressionDef.selfCareObject != (bool)selfCareObject)
+            // Only the mess entry of the object the thing was found in is cleared.
+            if (progressionDef.selfCareObject != selfCareObject)
             {
-                return;
+                continue;
             }
             var progressionState = this.FindOrCreateObjectMessState(progressionDef.ID, progressionDef.items);
             progressionState.showMess = false;

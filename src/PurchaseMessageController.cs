@@ -48,7 +48,7 @@ public class PurchaseMessageController : MonoBehaviour
             return;
 
         this.text.text = text;
-        this.text.text.TrimEnd(' ');
+        this.text.text = this.text.text.TrimEnd(' ');
     }
 
     public void TryClosePurchaseMessage()

@@ -86,6 +86,11 @@ public class RoomCustomizationOptionsMenu : MonoBehaviour
         CustomizationStateHelper.OnCustomizationChange += OnCustomizationChange;
     }
 
+    private void OnDestroy()
+    {
+        CustomizationStateHelper.OnCustomizationChange -= OnCustomizationChange;
+    }
+
 	// enable this object to open the options menu
 	private void OnEnable()
     {
@@ -198,9 +203,9 @@ public class RoomCustomizationOptionsMenu : MonoBehaviour
         // becomes 1, 2, 3.
         items.Sort((x, y) =>
         {
-            if (x.def.purchaseType == PurchaseType.Default)
+            if (x.def.purchaseType == PurchaseType.Default && y.def.purchaseType != PurchaseType.Default)
                 return -1;
-            if (y.def.purchaseType == PurchaseType.Default)
+            if (y.def.purchaseType == PurchaseType.Default && x.def.purchaseType != PurchaseType.Default)
                 return 1;
 
             return x.def.sortOrder.CompareTo(y.def.sortOrder);

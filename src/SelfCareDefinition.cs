@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -103,10 +104,10 @@ public class SelfCareDefinition
                     currentText.arrowIndex = int.Parse(parameter[1].Trim());
                     break;
                 case "TutorialArrowX":
-                    currentText.arrowPosition.x = float.Parse(parameter[1].Trim());
+                    currentText.arrowPosition.x = float.Parse(parameter[1].Trim(), CultureInfo.InvariantCulture);
                     break;
                 case "TutorialArrowY":
-                    currentText.arrowPosition.y = float.Parse(parameter[1].Trim());
+                    currentText.arrowPosition.y = float.Parse(parameter[1].Trim(), CultureInfo.InvariantCulture);
                     break;
                 case "TutorialPauseIntroductions":
                     currentText.pauseIntroductionTutorials = bool.Parse(parameter[1].Trim());
@@ -133,10 +134,10 @@ public class SelfCareDefinition
                     currentText.unpauseMoodManager = bool.Parse(parameter[1].Trim());
                     break;
                 case "TutorialScrollX":
-                    currentText.scrollPosition.x = float.Parse(parameter[1].Trim());
+                    currentText.scrollPosition.x = float.Parse(parameter[1].Trim(), CultureInfo.InvariantCulture);
                     break;
                 case "TutorialScrollY":
-                    currentText.scrollPosition.y = float.Parse(parameter[1].Trim());
+                    currentText.scrollPosition.y = float.Parse(parameter[1].Trim(), CultureInfo.InvariantCulture);
                     break;
                 case "TutorialFinishStory":
                     currentText.finishStory = bool.Parse(parameter[1].Trim());

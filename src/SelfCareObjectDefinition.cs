@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -160,9 +161,9 @@ public class SelfCareObjectDefinition
                     }
                     break;
                 case "TimeBetweenUses":
-                    // float.Parse uses the current culture and throws on malformed text, which
-                    // aborts the whole Initialize.
-                    this.configValues.waitTimeBetweenUses = float.Parse(line[1]);
+                    // float.Parse reads a dot decimal whatever the device's locale, and throws on
+                    // malformed text, which aborts the whole Initialize.
+                    this.configValues.waitTimeBetweenUses = float.Parse(line[1], CultureInfo.InvariantCulture);
                     break;
                 case "IsDisabled":
                     // bool.Parse accepts only "True" or "False" in any casing, and throws on
@@ -194,19 +195,19 @@ public class SelfCareObjectDefinition
                     this.configValues.waitText.veryBadMoodText.Add(line[1]);
                     break;
                 case "VeryGoodMoodWaitStoryChance":
-                    this.configValues.waitStoryChance.veryGoodMoodValue = float.Parse(line[1]);
+                    this.configValues.waitStoryChance.veryGoodMoodValue = float.Parse(line[1], CultureInfo.InvariantCulture);
                     break;
                 case "GoodMoodWaitStoryChance":
-                    this.configValues.waitStoryChance.goodMoodValue = float.Parse(line[1]);
+                    this.configValues.waitStoryChance.goodMoodValue = float.Parse(line[1], CultureInfo.InvariantCulture);
                     break;
                 case "NeutralMoodWaitStoryChance":
-                    this.configValues.waitStoryChance.neutralMoodValue = float.Parse(line[1]);
+                    this.configValues.waitStoryChance.neutralMoodValue = float.Parse(line[1], CultureInfo.InvariantCulture);
                     break;
                 case "BadMoodWaitStoryChance":
-                    this.configValues.waitStoryChance.badMoodValue = float.Parse(line[1]);
+                    this.configValues.waitStoryChance.badMoodValue = float.Parse(line[1], CultureInfo.InvariantCulture);
                     break;
                 case "VeryBadMoodWaitStoryChance":
-                    this.configValues.waitStoryChance.veryBadMoodValue = float.Parse(line[1]);
+                    this.configValues.waitStoryChance.veryBadMoodValue = float.Parse(line[1], CultureInfo.InvariantCulture);
                     break;
             }
         }
@@ -273,17 +274,17 @@ public class SelfCareObjectDefinition
                 case "Strength":
                     // Strength defaults to 1.0 and the use limits to 5 when the file leaves them
                     // out.
-                    effectDefinition.strength = float.Parse(tokens[1]);
+                    effectDefinition.strength = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
                 case "RandomFactor":
-                    effectDefinition.randomFactor = float.Parse(tokens[1]);
+                    effectDefinition.randomFactor = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
 
                 case "NumEffectiveUses":
                     effectDefinition.numEffectiveUses = int.Parse(tokens[1]);
                     break;
                 case "TimeEffectiveUses":
-                    effectDefinition.timeEffectiveUses = float.Parse(tokens[1]);
+                    effectDefinition.timeEffectiveUses = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
                 case "UsesToNextUpgrade":
                     effectDefinition.usesToNextUpgrade = int.Parse(tokens[1]);
@@ -456,10 +457,10 @@ public class SelfCareObjectDefinition
                     text.arrowIndex = int.Parse(tokens[1]);
                     break;
                 case "TutorialArrowX":
-                    text.arrowPosition.x = float.Parse(tokens[1]);
+                    text.arrowPosition.x = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
                 case "TutorialArrowY":
-                    text.arrowPosition.y = float.Parse(tokens[1]);
+                    text.arrowPosition.y = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
                 case "TutorialPauseIntroductions":
                     text.pauseIntroductionTutorials = bool.Parse(tokens[1]);
@@ -486,10 +487,10 @@ public class SelfCareObjectDefinition
                     text.unpauseMoodManager = bool.Parse(tokens[1]);
                     break;
                 case "TutorialScrollX":
-                    text.scrollPosition.x = float.Parse(tokens[1]);
+                    text.scrollPosition.x = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
                 case "TutorialScrollY":
-                    text.scrollPosition.y = float.Parse(tokens[1]);
+                    text.scrollPosition.y = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                     break;
                 case "TutorialFinishStory":
                     text.finishStory = bool.Parse(tokens[1]);

@@ -41,10 +41,10 @@ public class TextFader : MonoBehaviour {
 			return false;
 			
 		// The skip only applies when fadeTime exceeds 0.5, so at the default 0.2 this changes
-		// nothing but still returns true. State is never set to Done here, so Update keeps running
-		// the fade afterward.
+		// nothing but still returns true. A skip ends the fade, so Update leaves the final colours.
 		if (fadeTime > SHORT_FADE_TIME)
 		{
+			state = FadeState.Done;
 			text.text = textToFadeIn; 
 
 			text.color = fadedIn;

@@ -47,6 +47,8 @@ public class TextTyper : MonoBehaviour
 	private void OnEnable()
 	{
     if(textToType != string.Empty) {
+      // Typing starts over, so the letters shown before the disable are not typed twice.
+      text.text = string.Empty;
       StartCoroutine(TypeText());
     }
 	}

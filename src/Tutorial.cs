@@ -74,10 +74,9 @@ public class TutorialUtil
                     return true;
                 }
             }
+            return false;
         }
 
-        // Reached even when the ID-less text check fails, so an ID-less tutorial also matches any
-        // entry whose ID is empty.
         foreach (var t in tutorials)
         {
             if (t.tutorialID == tutorial.tutorialID)

@@ -46,9 +46,7 @@ public class VoiceController : MonoBehaviour
 		if (voiceText != null)
 		{
 			voiceText.text = text;
-			// TrimEnd returns a new string that is discarded here, so the shown text still has its
-			// trailing spaces.
-			voiceText.text.TrimEnd(" ".ToCharArray());
+			voiceText.text = voiceText.text.TrimEnd(" ".ToCharArray());
 		}
 	}
 
@@ -101,7 +99,7 @@ public class VoiceController : MonoBehaviour
 	////// 'Private' Methods ///////////
 	private void StartActive()
 	{
-		fadeTimer = FADE_TIME;
+		fadeTimer = FADE_IN_TIME;
 		// The background fade runs on the game flow manager so it keeps going if this object is
 		// deactivated.
 		GameFlowManager.Instance.StartCoroutine(SelfCareUtil.FadeCanvas(menuBackground, menuBackground.alpha, 1.0f, FADE_IN_TIME, false));

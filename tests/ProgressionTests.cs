@@ -45,7 +45,7 @@ public class ProgressionTests
     }
 
     [Fact]
-    public void TheFindThatUnlocksTheAltarClearsTheMess()
+    public void TheFindThatUnlocksTheAltarClearsTheMessOfItsOwnObjectOnly()
     {
         using (Play play = new Play())
         {
@@ -55,6 +55,17 @@ public class ProgressionTests
             play.Do("click \"Close Journal\"", "wait 2");
             play.Dismiss();
             Assert.Contains("Altar Button", play.Screen());
+            Assert.True(GameState.Instance.progressionState.objectMessStates.Single().showMess);
+        }
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Edit(state => Play.SetMood(state, 79.5f));
+            play.Open("Clothes", "DEBUG_ADD_DAY");
+            play.Do("touch \"Clothes Tile Inst 4 00\"");
+            for (int i = 1; i < 10; i++) play.Do("move \"Clothes Tile Inst " + (4 + i / 5) + " 0" + (i < 5 ? i : 9 - i) + "\"");
+            play.Do("release");
+            play.WaitFor("Found Thing Background");
             Assert.False(GameState.Instance.progressionState.objectMessStates.Single().showMess);
             play.Restart();
             Assert.DoesNotContain("Clothes Button", play.Screen());

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input: the state of one finger (as a touch), held keys and the accelerometer,
-// set by the host from typed commands. Began and Ended last one frame, as on a device.
+// set by the host from typed commands. Began, Ended and a key's going down last one frame, as on a device.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,6 +22,7 @@ namespace UnityEngine
         static bool touchVisible;
         static Touch touch;
         static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Vector3 acceleration { get; set; }
         public static int touchCount { get { return touchVisible ? 1 : 0; } }
@@ -31,7 +32,7 @@ namespace UnityEngine
             if (index != 0 || !touchVisible) throw new System.ArgumentException("Index out of bounds.");
             return touch;
         }
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
         /// <summary>The host: a finger goes down at, or moves to, a screen point.</summary>
         public static void SetTouch(Vector2 position)
@@ -62,12 +63,13 @@ namespace UnityEngine
         /// <summary>The host: a key is held down or let go.</summary>
         public static void SetKey(KeyCode key, bool held)
         {
-            if (held) keys.Add(key);
+            if (held && keys.Add(key)) keysDown.Add(key);
             if (!held) keys.Remove(key);
         }
 
         internal static void EndFrame()
         {
+            keysDown.Clear();
             if (!touching) touchVisible = false;
             else if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
             {
@@ -80,6 +82,7 @@ namespace UnityEngine
         {
             touching = touchVisible = false;
             keys.Clear();
+            keysDown.Clear();
         }
     }
 }
