@@ -94,9 +94,12 @@ public class SaveTests
             {
                 state.progressionState.calendarState.day1 = true;
                 state.progressionState.calendarState.selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Moon Button" });
+                state.progressionState.FindOrCreateObjectCollectionState("Collection").selfCareObjects.Add(new ProgressionState.ProgressionObjectState { selfCareObject = "Painting Button" });
             });
             play.Do("wait 4", "click \"Tutorial Background\"");
             play.WaitFor("The window shows the moon tonight.");
+            play.Do("wait 1", "click \"Tutorial Background\"");
+            play.WaitFor("A painting in pieces, waiting for you.");
         }
     }
 }
