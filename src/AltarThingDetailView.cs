@@ -157,7 +157,7 @@ public class AltarThingDetailView : MonoBehaviour
             case ( AltarThingDefinition.AltarThingType.Tarot ):
                 // This rotates relative to the current angle, so it is correct only while each
                 // call toggles once from the reset in OnEnable.
-                thingSprite.rectTransform.Rotate( new Vector3( 0, 0, 180 ) );
+                thingSprite.rectTransform.Rotate( new Vector3( 0, 0, flip == true ? 180 : 0 ) );
                 break;
             case ( AltarThingDefinition.AltarThingType.Moon ):
                 thingSprite.rectTransform.localScale = new Vector3(

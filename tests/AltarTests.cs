@@ -58,6 +58,25 @@ public class AltarTests
         }
     }
 
+    /// <summary>A tarot card put on the altar upright shows upright, and turned shows upside down.</summary>
+    [Fact]
+    public void UprightTarotThingShowsUprightUntilTurned()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Open("Altar", "DEBUG_ADD_ALTAR_THING");
+            play.CloseGame();
+            play.Edit(save => { save.state.altarState.altarThings[0].definitionID = "Tarot_Fool"; save.state.altarState.altarThings[0].isFlipped = false; });
+            play.Dismiss();
+            play.Do("click \"Altar Button\"", "wait 1", "click \"Altar Thing(Clone)\"", "wait 1");
+            Transform preview = Session.Find("Thing Preview").transform;
+            Assert.Equal(0f, preview.localEulerAngles.z);
+            play.Do("click \"Reverse Button\"");
+            Assert.Equal(180f, preview.localEulerAngles.z);
+        }
+    }
+
     [Fact]
     public void RemovingTheThingBeingDraggedForgetsIt()
     {
