@@ -35,7 +35,7 @@ public class AltarThingDefinition
 
     /// <summary>
     /// Tarot things drawn without the primary meaning get " Reversed" inserted before the first
-    /// period of a random meaning.
+    /// period of a random meaning, or at its end when it has none.
     /// </summary>
     public string GetRandomMeaning(bool usePrimaryMeaning)
     {
@@ -48,13 +48,12 @@ public class AltarThingDefinition
     }
 
     /// <summary>
-    /// Requires a '.' in the text; IndexOf returns -1 otherwise and Insert throws. An empty meaning
-    /// has no period either.
+    /// A text without a '.', an empty meaning too, gets the classifier at its end.
     /// </summary>
     private string AddReverseClassifier(string meaning)
     {
         int index = meaning.IndexOf('.');
-        return meaning.Insert(index, " Reversed");
+        return meaning.Insert(index < 0 ? meaning.Length : index, " Reversed");
     }
 
     public string GetRandomExtendedMeaning()

@@ -58,9 +58,12 @@ public class AltarTests
         }
     }
 
-    /// <summary>A tarot card put on the altar upright shows upright, and turned shows upside down.</summary>
+    /// <summary>
+    /// A tarot card put on the altar upright shows upright, and turned shows upside down; its meaning
+    /// drawn again when turned is marked reversed, also where the meaning has no period.
+    /// </summary>
     [Fact]
-    public void UprightTarotThingShowsUprightUntilTurned()
+    public void UprightTarotThingShowsUprightUntilTurnedAndItsMeaningThenReversed()
     {
         using (Play play = new Play())
         {
@@ -74,6 +77,9 @@ public class AltarTests
             Assert.Equal(0f, preview.localEulerAngles.z);
             play.Do("click \"Reverse Button\"");
             Assert.Equal(180f, preview.localEulerAngles.z);
+            DefinitionManager.Instance.interactionDefinitions.altarGameDefinition.thingDefinitions.Find(d => d.thingDefinitionID == "Tarot_Fool").meaningList[0] = "The Fool";
+            play.Do("click \"Reset Meaning\"");
+            Assert.Contains("\"The Fool Reversed Look before you leap.\"", play.Screen());
         }
     }
 
