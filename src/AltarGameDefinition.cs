@@ -193,7 +193,7 @@ public class AltarGameDefinition
                 case "YOffset":
                     // float.Parse and bool.Parse throw on malformed values, which stops parsing
                     // the rest of the file.
-                    thingDef.yOffset = float.Parse(values[1]);
+                    thingDef.yOffset = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "Flip":
                     thingDef.flip = bool.Parse(values[1]);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,29 @@ public class AltarTests
             DefinitionManager.Instance.interactionDefinitions.altarGameDefinition.thingDefinitions.Find(d => d.thingDefinitionID == "Tarot_Fool").meaningList[0] = "The Fool";
             play.Do("click \"Reset Meaning\"");
             Assert.Contains("\"The Fool Reversed Look before you leap.\"", play.Screen());
+        }
+    }
+
+    /// <summary>A thing's config is read the same on a device whose locale writes decimals with a comma.</summary>
+    [Fact]
+    public void ThingOffsetIsReadTheSameUnderACommaLocale()
+    {
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            AltarGameDefinition definition = new AltarGameDefinition();
+            definition.thingDefinitions.Add(new AltarThingDefinition { config = new TextAsset("YOffset=2.5\nName=Stone") });
+            definition.Initialize();
+            Assert.Equal(2.5f, definition.thingDefinitions[0].yOffset);
+            Assert.Equal("Stone", definition.thingDefinitions[0].title);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = before;
         }
     }
 
