@@ -106,9 +106,9 @@ public class MelodyDefinition
         for (int i = 0; i < lines.Length; ++i)
         {
             string text = lines[i];
-            // StringSplitOptions.None keeps empty tokens, so a double space or trailing space
-            // yields "" and int.Parse throws.
-            string[] values = text.Split(chars, System.StringSplitOptions.None);
+            // Empty tokens are dropped, so a double space, a trailing space or spaces around
+            // '=' read as single separators.
+            string[] values = text.Split(chars, System.StringSplitOptions.RemoveEmptyEntries);
             if (values.Length < 2)
             {
                 continue;

@@ -1,3 +1,5 @@
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 public class BooksTests
@@ -22,6 +24,22 @@ public class BooksTests
             Assert.Contains("Star words | 0.99", play.Screen());
             play.Do("click \"Close Button\"", "wait 1", "click \"Menu Button\"", "wait 0.5", "click \"Close Interaction Button\"", "wait 1.5");
             Assert.DoesNotContain("Books Game", play.Screen());
+        }
+    }
+
+    /// <summary>The melody config with its spaces doubled, at the line ends and around '=' gives the same default melodies.</summary>
+    [Fact]
+    public void MelodyConfigWithStraySpacesGivesTheSameMelodies()
+    {
+        using (new Play())
+        {
+            MelodyDefinition loaded = DefinitionManager.Instance.melodyDefinition, spaced = new MelodyDefinition();
+            FieldInfo config = typeof(MelodyDefinition).GetField("melodyConfig", BindingFlags.Instance | BindingFlags.NonPublic);
+            string text = ((TextAsset)config.GetValue(loaded)).text;
+            config.SetValue(spaced, new TextAsset(text.Replace(" ", "  ").Replace("=", " = ").Replace("\n", " \n")));
+            spaced.Initialize();
+            Assert.NotEmpty(loaded.defaultMelodies.neutralMoodMelodies);
+            Assert.Equal(JsonUtility.ToJson(loaded.defaultMelodies), JsonUtility.ToJson(spaced.defaultMelodies));
         }
     }
 
