@@ -53,7 +53,7 @@ public class PaintingSlotController : MonoBehaviour {
     {
         slotImage.SetActive(true);
         targetTile.SetActive(false);
-        targetTile.GetComponentInChildren<Image>().sprite = sprite;
+        targetTile.GetComponentInChildren<Image>(true).sprite = sprite;
     }
 
     public void ActivateTarget()
