@@ -1053,7 +1053,7 @@ public class CatGame : MonoBehaviour
         var suggestedCollarPosition = new Vector2(xCollarShift, yCollarShift + catCollarOriginPosition.y);
         float followSpeedCollarScale = 5.0f;
         float collarMoveTowardThreshold = suggestedFollowSpeed / followSpeedCollarScale * Time.deltaTime;
-        Vector2 collarOffsetPosition = Vector2.MoveTowards(catCollar.anchoredPosition, suggestedCollarPosition, moveTowardThreshold);
+        Vector2 collarOffsetPosition = Vector2.MoveTowards(catCollar.anchoredPosition, suggestedCollarPosition, collarMoveTowardThreshold);
         catCollar.anchoredPosition = collarOffsetPosition;
 
         float headRotationThreshold = 0.8f * headMovementPercentage * headMovementPercentage;
