@@ -95,7 +95,7 @@ public class                                   ClothesTileController : MonoBehav
         target.color = source.color;
         // Zero-duration cross-fade resets any leftover renderer dim so the copied colour shows at
         // once.
-        target.CrossFadeAlpha(target.color.a, 0f, false);
+        target.CrossFadeAlpha(1f, 0f, false);
         target.SetNativeSize();
         target.transform.localScale = new Vector3(clothesGame.GetClothesScale(), clothesGame.GetClothesScale(), 1f);
 
