@@ -549,7 +549,7 @@ public class PaintingGame : MonoBehaviour
         {
             currentTargetsFilled = currentFilled;
             feedbackTimer = SelfCareUtil.MOOD_FEEDBACK_TIME;
-            currentMoodFeedback = GameState.Instance.state.GetMood() - (float)currentFilled * CalculateFeedbackBoost();
+            currentMoodFeedback = GameState.Instance.state.GetMood() + (float)currentFilled * CalculateFeedbackBoost();
         }
 
         // Start Success!
