@@ -222,6 +222,7 @@ public class PaintingGame : MonoBehaviour
         InitializeSlotsAndTiles(def.customization[customizationIndex].painting);
 
         feedbackTimer = 0f;
+        currentTargetsFilled = 0;
         state = State.Active;
     }
 
