@@ -191,13 +191,13 @@ public class PlantBreatheGame : MonoBehaviour
             screenTimer = SCREEN_TIME;
         }
 
-        // Once the countdown reaches zero the screen is kept awake as well; SCREEN_TIME is in
+        // Once the countdown reaches zero the screen may sleep again; SCREEN_TIME is in
         // seconds since it is reduced by Time.deltaTime.
         screenTimer -= Time.deltaTime;
 
         if (screenTimer <= 0)
         {
-            Screen.sleepTimeout = SleepTimeout.NeverSleep;
+            Screen.sleepTimeout = SleepTimeout.SystemSetting;
         }
 
         switch (state)
