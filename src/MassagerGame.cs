@@ -315,6 +315,12 @@ public class MassagerGame: MonoBehaviour {
             lastMoodLevel = moodLevel;
             currentGradient = 0;
             receiverImage.sprite = null;
+            // The last level's copies are released; Destroy waits for the end of the frame, so the
+            // new material can still be copied from the old one.
+            if (receiverMaterial != null) {
+                Destroy(receiverTexture);
+                Destroy(receiverMaterial);
+            }
             receiverMaterial = CreateAndPaintMaterial(receiverImage.material, interaction.customization[customizationIndex].palette.GetPalette(lastMoodLevel).gradients[currentGradient]);
             receiverTexture = receiverMaterial.GetTexture("_MainTex") as Texture2D;
 
