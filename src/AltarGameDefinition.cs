@@ -120,9 +120,8 @@ public class AltarGameDefinition
         for (int i = 0; i < lines.Length; ++i)
         {
             string text = lines[i];
-            // Splitting on every '=' means only the text before the second '=' is kept in
-            // values[1].
-            string[] values = text.Split(chars, System.StringSplitOptions.None);
+            // Split on the first '=' only, so a value may hold '=' itself.
+            string[] values = text.Split(chars, 2, System.StringSplitOptions.None);
             if (values.Length < 2)
             {
                 continue;
