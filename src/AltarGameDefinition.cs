@@ -35,7 +35,7 @@ public class AltarThingDefinition
 
     /// <summary>
     /// Tarot things drawn without the primary meaning get " Reversed" inserted before the first
-    /// period of a random meaning.
+    /// period of a random meaning, or at its end when it has none.
     /// </summary>
     public string GetRandomMeaning(bool usePrimaryMeaning)
     {
@@ -48,13 +48,12 @@ public class AltarThingDefinition
     }
 
     /// <summary>
-    /// Requires a '.' in the text; IndexOf returns -1 otherwise and Insert throws. An empty meaning
-    /// has no period either.
+    /// A text without a '.', an empty meaning too, gets the classifier at its end.
     /// </summary>
     private string AddReverseClassifier(string meaning)
     {
         int index = meaning.IndexOf('.');
-        return meaning.Insert(index, " Reversed");
+        return meaning.Insert(index < 0 ? meaning.Length : index, " Reversed");
     }
 
     public string GetRandomExtendedMeaning()
@@ -121,9 +120,8 @@ public class AltarGameDefinition
         for (int i = 0; i < lines.Length; ++i)
         {
             string text = lines[i];
-            // Splitting on every '=' means only the text before the second '=' is kept in
-            // values[1].
-            string[] values = text.Split(chars, System.StringSplitOptions.None);
+            // Split on the first '=' only, so a value may hold '=' itself.
+            string[] values = text.Split(chars, 2, System.StringSplitOptions.None);
             if (values.Length < 2)
             {
                 continue;
@@ -194,7 +192,7 @@ public class AltarGameDefinition
                 case "YOffset":
                     // float.Parse and bool.Parse throw on malformed values, which stops parsing
                     // the rest of the file.
-                    thingDef.yOffset = float.Parse(values[1]);
+                    thingDef.yOffset = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 case "Flip":
                     thingDef.flip = bool.Parse(values[1]);

@@ -222,6 +222,7 @@ public class PaintingGame : MonoBehaviour
         InitializeSlotsAndTiles(def.customization[customizationIndex].painting);
 
         feedbackTimer = 0f;
+        currentTargetsFilled = 0;
         state = State.Active;
     }
 
@@ -549,7 +550,7 @@ public class PaintingGame : MonoBehaviour
         {
             currentTargetsFilled = currentFilled;
             feedbackTimer = SelfCareUtil.MOOD_FEEDBACK_TIME;
-            currentMoodFeedback = GameState.Instance.state.GetMood() - (float)currentFilled * CalculateFeedbackBoost();
+            currentMoodFeedback = GameState.Instance.state.GetMood() + (float)currentFilled * CalculateFeedbackBoost();
         }
 
         // Start Success!

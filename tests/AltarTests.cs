@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,54 @@ public class AltarTests
             play.Do("click \"Altar Thing(Clone)\"", "wait 1", "click \"Flip Button\"", "click \"Flip Button\"");
             Assert.False(Things()[0].isFlipped);
             Assert.Equal(1f, Session.Find("Thing Preview").transform.localScale.x);
+        }
+    }
+
+    /// <summary>
+    /// A tarot card put on the altar upright shows upright, and turned shows upside down; its meaning
+    /// drawn again when turned is marked reversed, also where the meaning has no period.
+    /// </summary>
+    [Fact]
+    public void UprightTarotThingShowsUprightUntilTurnedAndItsMeaningThenReversed()
+    {
+        using (Play play = new Play())
+        {
+            play.ToRoom();
+            play.Open("Altar", "DEBUG_ADD_ALTAR_THING");
+            play.CloseGame();
+            play.Edit(save => { save.state.altarState.altarThings[0].definitionID = "Tarot_Fool"; save.state.altarState.altarThings[0].isFlipped = false; });
+            play.Dismiss();
+            play.Do("click \"Altar Button\"", "wait 1", "click \"Altar Thing(Clone)\"", "wait 1");
+            Transform preview = Session.Find("Thing Preview").transform;
+            Assert.Equal(0f, preview.localEulerAngles.z);
+            play.Do("click \"Reverse Button\"");
+            Assert.Equal(180f, preview.localEulerAngles.z);
+            DefinitionManager.Instance.interactionDefinitions.altarGameDefinition.thingDefinitions.Find(d => d.thingDefinitionID == "Tarot_Fool").meaningList[0] = "The Fool";
+            play.Do("click \"Reset Meaning\"");
+            Assert.Contains("\"The Fool Reversed Look before you leap.\"", play.Screen());
+        }
+    }
+
+    /// <summary>A thing's config is read the same on a device whose locale writes decimals with a comma.</summary>
+    [Fact]
+    public void ThingOffsetIsReadTheSameUnderACommaLocale()
+    {
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            AltarGameDefinition definition = new AltarGameDefinition();
+            definition.thingDefinitions.Add(new AltarThingDefinition { config = new TextAsset("YOffset=2.5\nName=Stone") });
+            definition.Initialize();
+            Assert.Equal(2.5f, definition.thingDefinitions[0].yOffset);
+            Assert.Equal("Stone", definition.thingDefinitions[0].title);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = before;
         }
     }
 
