@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -88,23 +87,14 @@ public class AltarTests
     [Fact]
     public void ThingOffsetIsReadTheSameUnderACommaLocale()
     {
-        CultureInfo before = CultureInfo.CurrentCulture;
-        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-        comma.NumberFormat.NumberDecimalSeparator = ",";
-        comma.NumberFormat.NumberGroupSeparator = ".";
-        CultureInfo.CurrentCulture = comma;
-        try
+        Play.UnderCommaLocale(() =>
         {
             AltarGameDefinition definition = new AltarGameDefinition();
             definition.thingDefinitions.Add(new AltarThingDefinition { config = new TextAsset("YOffset=2.5\nName=Stone") });
             definition.Initialize();
             Assert.Equal(2.5f, definition.thingDefinitions[0].yOffset);
             Assert.Equal("Stone", definition.thingDefinitions[0].title);
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = before;
-        }
+        });
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,5 +24,21 @@ public class LaunchTests
             Assert.Contains("Mood Bar", screen);
             Assert.Contains("Menu Button", screen);
         }
+    }
+
+    /// <summary>The app's and a room object's configs read a dot decimal the same on a device whose locale writes a comma.</summary>
+    [Fact]
+    public void ConfigNumbersAreReadTheSameUnderACommaLocale()
+    {
+        Play.UnderCommaLocale(() =>
+        {
+            SelfCareDefinition app = new SelfCareDefinition { mainConfig = new TextAsset("TutorialText=Hello\nTutorialArrowX=0.5") };
+            app.Initialize();
+            Assert.Equal(0.5f, app.tutorial.tutorialTexts[0].arrowPosition.x);
+            SelfCareObjectDefinition candle = new SelfCareObjectDefinition();
+            typeof(SelfCareObjectDefinition).GetField("mainConfig", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(candle, new TextAsset("TimeBetweenUses=0.5"));
+            candle.Initialize();
+            Assert.Equal(0.5f, candle.configValues.waitTimeBetweenUses);
+        });
     }
 }

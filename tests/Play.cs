@@ -132,6 +132,18 @@ public sealed class Play : IDisposable
         typeof(SelfCareState).GetField("mood", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(state.state, mood);
     }
 
+    /// <summary>Runs the action on a device whose locale writes decimals with a comma.</summary>
+    public static void UnderCommaLocale(Action action)
+    {
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try { action(); }
+        finally { CultureInfo.CurrentCulture = before; }
+    }
+
     public void Dispose()
     {
         Session.Quit();
