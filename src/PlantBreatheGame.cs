@@ -259,6 +259,15 @@ public class PlantBreatheGame : MonoBehaviour
         Screen.sleepTimeout = SleepTimeout.SystemSetting;
     }
 
+    private void OnDestroy()
+    {
+        // The heart manager may already be gone when the scene is torn down.
+        if (HeartManager.Instance != null)
+        {
+            HeartManager.Instance.OnHeartBeat -= OnHeartBeat;
+        }
+    }
+
     void OnHeartBeat(float heartRate, BreathState breathState)
     {
         this.heartRate = heartRate;
