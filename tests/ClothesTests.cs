@@ -6,12 +6,18 @@ public class ClothesTests
 {
     static ClothesTileController[] Tiles() { return Object.FindObjectsOfType<ClothesTileController>(); }
 
-    /// <summary>One finger traced through the two rows of a first board (one colour), then lifted; the next board follows the voice line.</summary>
-    static void TraceBoard(Play play)
+    /// <summary>One finger traced through the two rows of a first board (one colour), then lifted.</summary>
+    public static void Trace(Play play)
     {
         play.Do("touch \"Clothes Tile Inst 4 00\"");
         for (int i = 1; i < 10; i++) Assert.Equal("", play.Do("move \"Clothes Tile Inst " + (4 + i / 5) + " 0" + (i < 5 ? i : 9 - i) + "\""));
         play.Do("release");
+    }
+
+    /// <summary>A first board traced; the next board follows the voice line.</summary>
+    static void TraceBoard(Play play)
+    {
+        Trace(play);
         play.WaitFor("Voice Background");
         play.Do("wait 0.5", "click \"Voice Background\"", "wait 1");
     }

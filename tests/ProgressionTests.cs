@@ -62,9 +62,7 @@ public class ProgressionTests
             play.ToRoom();
             play.Edit(state => Play.SetMood(state, 79.5f));
             play.Open("Clothes", "DEBUG_ADD_DAY");
-            play.Do("touch \"Clothes Tile Inst 4 00\"");
-            for (int i = 1; i < 10; i++) play.Do("move \"Clothes Tile Inst " + (4 + i / 5) + " 0" + (i < 5 ? i : 9 - i) + "\"");
-            play.Do("release");
+            ClothesTests.Trace(play);
             play.WaitFor("Found Thing Background");
             Assert.False(GameState.Instance.progressionState.objectMessStates.Single().showMess);
             play.Restart();
